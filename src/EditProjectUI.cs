@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine.SceneManagement;
-using UnityEngine.SocialPlatforms;
 
 
 /// <summary>

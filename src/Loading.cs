@@ -1,4 +1,3 @@
-using SimpleInfoManagement;
 using DG.Tweening;
 using UnityEngine;
 using System.Collections;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SimpleInfoManagement;
 
 using UnityEngine.UI;
 using DG.Tweening;
@@ -417,7 +416,7 @@ public class LoginAccountUI : MonoBehaviour
             {
                 json = new JsonData();
             }
-            if (json.Contains("success") && bool.Parse(json["success"].ToString()))
+            if (json.ContainsKey("success") && bool.Parse(json["success"].ToString()))
             {
                 sum = 50002;
             }

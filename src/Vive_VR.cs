@@ -78,7 +78,7 @@ public class Vive_VR : MonoBehaviour {
         cyderel.xml_to_scene_op.path = Application.dataPath + "/" + name;
         cyderel.xml_to_scene_op.all_path = Application.dataPath + "/";
 
-		test_global._a ("cyderel.xml_to_scene_op","active",null);
+		xml_to_scene._a ("cyderel.xml_to_scene_op","active",null);
     }
 
 

@@ -71,7 +71,7 @@ public class ar_post : MonoBehaviour {
         colseButton.onClick.AddListener(delegate ()
         {
             NeedJson.Instance.GetDestroyData();
-            test_global._a("cyderel.ar_post_op", "inactive", null);
+            xml_to_scene._a("cyderel.ar_post_op", "inactive", null);
         });
 
         // StopAllCoroutines ends the running poll loop and any pending GetDonelist before
@@ -278,7 +278,7 @@ public class ar_post : MonoBehaviour {
 					uiObj2.GetComponent<DOTweenAnimation>().DOPlayForward();
 					yield return new WaitForSeconds(2);
 					NeedJson.Instance.GetDestroyData();
-					test_global._a("cyderel.ar_post_op", "inactive", null);
+					xml_to_scene._a("cyderel.ar_post_op", "inactive", null);
 				}
 			}
         }
@@ -299,7 +299,7 @@ public class ar_post : MonoBehaviour {
             ui_bar.GetComponent<DOTweenAnimation>().DOPlayBackwards();
             yield return new WaitForSeconds(2);
             NeedJson.Instance.GetDestroyData();
-            test_global._a("cyderel.ar_post_op", "inactive", null);
+            xml_to_scene._a("cyderel.ar_post_op", "inactive", null);
 
 
         }

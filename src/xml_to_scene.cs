@@ -6,12 +6,9 @@ using System.IO;
 using System.Xml;
 using System;
 using System.Reflection;
-using HolographicRemoting.TcpConnect;
 using DG.Tweening;
 using UnityEngine.UI;
 using CommonComponent;
-using DemoUI;
-using PlusService;
 using LitJson;
 
 public class xml_to_scene : MonoBehaviour

@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// 加载场景后放置相机
+/// </summary>
+public class CameraInit : MonoBehaviour
+{
+    public static CameraInit Instance;
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    public void Init(bool empty)
+    {
+        throw new NotImplementedException("Editor and exported VR player load the project's scene from XML (jobs 8 and 9)");
+    }
+}

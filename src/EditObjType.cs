@@ -1,0 +1,5 @@
+public enum EditObjType
+{
+    Text,
+    Image
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// 层级面板
+/// </summary>
+public class HierarchyUI : MonoBehaviour
+{
+    public class OnObj
+    {
+        public List<GameObject> ButList = new List<GameObject>();
+        public GameObject GridObj;
+        public GameObject PareObj;
+    }
+
+    public static HierarchyUI Instance;
+    public List<OnObj> onObjList = new List<OnObj>();
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    /// <summary>
+    /// 打开或关闭场景物体自带的相机
+    /// </summary>
+    public void GetBool(bool show)
+    {
+        throw new NotImplementedException("Export as a VR player, 360° panorama, icosphere, screen fade (jobs 20 and 21)");
+    }
+}
