@@ -13,6 +13,14 @@ namespace Host
         public static void Register()
         {
             Engine.RegisterScene("Login", Login);
+            RegisterProjectWindow();
+            Engine.RegisterScene("UI", Editor);
+            RegisterSceneLoading();
+            RegisterNodeEditors();
+            RegisterLayerPanels();
+            RegisterExportPanels();
+            RegisterPublishPanels();
+            RegisterManagerPanels();
         }
 
         /// <summary>A UI object (RectTransform) with these components, under parent.</summary>
@@ -23,7 +31,7 @@ namespace Host
             return go;
         }
 
-        public static GameObject UI(GameObject parent, string name, params Type[] components) => UI(parent.transform, name, components);
+        public static GameObject UI(GameObject parent, string name, params Type[] components) => UI(parent?.transform, name, components);
         public static T Add<T>(GameObject parent, string name) where T : Component => UI(parent, name, typeof(T)).GetComponent<T>();
 
         static void Login()

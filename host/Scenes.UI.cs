@@ -1,0 +1,34 @@
+// The UI scene (the editor). Each part of the editor adds its objects in its own file.
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static void Editor()
+        {
+            var canvas = UI((Transform)null, "Canvas", typeof(Canvas));
+            UI(canvas, "Manager", typeof(MouseManager));
+            BuildSceneLoading(canvas);
+            BuildNodeEditors(canvas);
+            BuildLayerPanels(canvas);
+            BuildExportPanels(canvas);
+            BuildPublishPanels(canvas);
+            BuildManagerPanels(canvas);
+        }
+
+        static partial void BuildSceneLoading(GameObject canvas);
+        static partial void BuildNodeEditors(GameObject canvas);
+        static partial void BuildLayerPanels(GameObject canvas);
+        static partial void BuildExportPanels(GameObject canvas);
+        static partial void BuildPublishPanels(GameObject canvas);
+        static partial void BuildManagerPanels(GameObject canvas);
+
+        static partial void RegisterSceneLoading();
+        static partial void RegisterNodeEditors();
+        static partial void RegisterLayerPanels();
+        static partial void RegisterExportPanels();
+        static partial void RegisterPublishPanels();
+        static partial void RegisterManagerPanels();
+    }
+}
