@@ -7,8 +7,19 @@ namespace Host
     {
         static void Editor()
         {
+            new GameObject("ParentObj", typeof(ParentObj));
+            new GameObject("ParentObjcopy");
+            var forward = new GameObject("ForwardCamera", typeof(Camera));
+            var node = new GameObject("Camera_node", typeof(Camera));
+            node.transform.SetParent(forward.transform, false);
+            node.SetActive(false);
+            new GameObject("TopCamera", typeof(Camera)).SetActive(false);
+            new GameObject("FPSCamera", typeof(Camera)).SetActive(false);
+            new GameObject("lightCamera", typeof(lightCamera));
             var canvas = UI((Transform)null, "Canvas", typeof(Canvas));
             UI(canvas, "Manager", typeof(MouseManager));
+            UI(canvas, "TopFrameUI", typeof(TopFrameUI));
+            UI(canvas, "HierarchyUI", typeof(HierarchyUI));
             BuildSceneLoading(canvas);
             BuildNodeEditors(canvas);
             BuildLayerPanels(canvas);
