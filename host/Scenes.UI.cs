@@ -9,13 +9,14 @@ namespace Host
         {
             new GameObject("ParentObj", typeof(ParentObj));
             new GameObject("ParentObjcopy");
-            var forward = new GameObject("ForwardCamera", typeof(Camera));
-            var node = new GameObject("Camera_node", typeof(Camera));
-            node.transform.SetParent(forward.transform, false);
-            node.SetActive(false);
-            new GameObject("TopCamera", typeof(Camera)).SetActive(false);
-            new GameObject("FPSCamera", typeof(Camera)).SetActive(false);
-            new GameObject("lightCamera", typeof(lightCamera));
+            var cameras = new GameObject("lightCamera");
+            foreach (var name in new[] { "ForwardCamera", "TopCamera", "FPSCamera" })
+                new GameObject(name, typeof(Camera)).transform.SetParent(cameras.transform, false);
+            new GameObject("Camera_node", typeof(Camera)).transform.SetParent(cameras.transform.Find("ForwardCamera"), false);
+            cameras.transform.Find("ForwardCamera/Camera_node").gameObject.SetActive(false);
+            cameras.transform.Find("TopCamera").gameObject.SetActive(false);
+            cameras.transform.Find("FPSCamera").gameObject.SetActive(false);
+            cameras.AddComponent<lightCamera>();
             var canvas = UI((Transform)null, "Canvas", typeof(Canvas));
             UI(canvas, "Manager", typeof(MouseManager));
             UI(canvas, "TopFrameUI", typeof(TopFrameUI));

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 编辑器相机：前视、顶视、第一人称
+/// 编辑器相机（子物体）：前视、顶视、第一人称
 /// </summary>
 public class lightCamera : MonoBehaviour
 {
@@ -16,8 +16,8 @@ public class lightCamera : MonoBehaviour
 
     void Awake()
     {
-        fc = GameObject.Find("ForwardCamera");
-        tc = GameObject.Find("TopCamera");
-        FPSc = GameObject.Find("FPSCamera");
+        fc = transform.Find("ForwardCamera").gameObject;
+        tc = transform.Find("TopCamera").gameObject;
+        FPSc = transform.Find("FPSCamera").gameObject;
     }
 }
