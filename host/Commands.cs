@@ -16,7 +16,7 @@ namespace Host
             string rest(int i) => string.Join(" ", line.Split(new[] { ' ' }, i + 1, StringSplitOptions.RemoveEmptyEntries).Skip(i));
             switch (w[0])
             {
-                case "click": ExecuteEvents.Execute(Find(w[1]), Pointer(0), ExecuteEvents.pointerClickHandler); break;
+                case "click": ExecuteEvents.Execute(Find(rest(1)), Pointer(0), ExecuteEvents.pointerClickHandler); break;
                 case "type":
                     var field = Find(w[1]).GetComponent<InputField>();
                     field.Select();
@@ -37,7 +37,7 @@ namespace Host
                     break;
                 case "choose": WindowDll.Choice = rest(1); break;
                 case "wait": Engine.Run(float.Parse(w[1])); break;
-                case "show": Show(Find(w[1]).transform, w[1], 0); break;
+                case "show": Show(Find(rest(1)).transform, rest(1), 0); break;
                 default: throw new ArgumentException("unknown command " + w[0]);
             }
         }
@@ -108,6 +108,7 @@ namespace Host
                     case Slider x: line += " Slider=" + x.value; break;
                     case Button x: line += x.interactable ? " Button" : " Button(disabled)"; break;
                     case RawImage x: line += " RawImage=" + (x.texture == null ? "none" : x.texture.width + "x" + x.texture.height); break;
+                    case Image x when x.sprite != null: line += " Image=" + x.sprite.texture.width + "x" + x.sprite.texture.height; break;
                 }
             }
             Console.WriteLine(line);
