@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -27,6 +26,9 @@ public class HierarchyUI : MonoBehaviour
     /// </summary>
     public void GetBool(bool show)
     {
-        throw new NotImplementedException("Export as a VR player, 360° panorama, icosphere, screen fade (jobs 20 and 21)");
+        foreach (Camera camera in GameObject.Find("ParentObj").GetComponentsInChildren<Camera>(true))
+        {
+            camera.enabled = show;
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace CapturePanorama
@@ -93,9 +94,44 @@ namespace CapturePanorama
             return m;
         }
 
+        /// <summary>
+        /// Splits every triangle in four. The new vertices sit at the edge midpoints, pushed out to
+        /// the sphere's radius; two triangles that share an edge share its midpoint.
+        /// </summary>
         private static void Refine(Mesh m)
         {
-            throw new Exception("TODO");
+            List<Vector3> vertices = new List<Vector3>(m.vertices);
+            int[] triangles = m.triangles;
+            int[] refined = new int[triangles.Length * 4];
+            Dictionary<long, int> midpoints = new Dictionary<long, int>();
+            float radius = vertices[0].magnitude;
+
+            for (int i = 0; i < triangles.Length; i += 3)
+            {
+                int a = triangles[i], b = triangles[i + 1], c = triangles[i + 2];
+                int ab = Midpoint(a, b, vertices, midpoints, radius);
+                int bc = Midpoint(b, c, vertices, midpoints, radius);
+                int ca = Midpoint(c, a, vertices, midpoints, radius);
+
+                int[] four = { a, ab, ca, b, bc, ab, c, ca, bc, ab, bc, ca };
+                four.CopyTo(refined, i * 4);
+            }
+
+            m.vertices = vertices.ToArray();
+            m.triangles = refined;
+        }
+
+        private static int Midpoint(int a, int b, List<Vector3> vertices, Dictionary<long, int> midpoints, float radius)
+        {
+            long key = ((long)Math.Min(a, b) << 32) | (uint)Math.Max(a, b);
+            int index;
+            if (!midpoints.TryGetValue(key, out index))
+            {
+                index = vertices.Count;
+                vertices.Add(((vertices[a] + vertices[b]) * 0.5f).normalized * radius);
+                midpoints.Add(key, index);
+            }
+            return index;
         }
     }
 }
