@@ -27,7 +27,7 @@ namespace RenderHeads.Media.AVProVideo
         public FileLocation m_VideoLocation;
         public float m_Volume = 1f;
         [NonSerialized] float durationMs, positionMs, playingSince;
-        [NonSerialized] bool playing;
+        [NonSerialized] bool playing, opened;
 
         public IMediaInfo Info => this;
         public IMediaControl Control => this;
@@ -37,6 +37,7 @@ namespace RenderHeads.Media.AVProVideo
             m_VideoLocation = location;
             m_VideoPath = path;
             playing = false;
+            opened = false;
             positionMs = 0;
             durationMs = 0;
             string full = FullPath(location, path);
@@ -59,6 +60,7 @@ namespace RenderHeads.Media.AVProVideo
                 Debug.LogError("[AVProVideo] Failed to open media " + full + ": " + e.Message);
                 return false;
             }
+            opened = true;
             if (autoPlay) Play();
             return true;
         }
@@ -76,9 +78,10 @@ namespace RenderHeads.Media.AVProVideo
             }
         }
 
+        /// <summary>Plays the opened media (m_VideoPath is only the path to open, as in AVPro).</summary>
         public void Play()
         {
-            if (playing || m_VideoPath == null) return;
+            if (playing || !opened) return;
             playing = true;
             playingSince = Time.time;
         }
