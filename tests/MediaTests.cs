@@ -118,6 +118,7 @@ namespace Tests
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }) { IsBackground = true }.Start();
+                string hosts = Environment.GetEnvironmentVariable("UNITY_HOSTS");
                 Environment.SetEnvironmentVariable("UNITY_HOSTS", "media.example=http://127.0.0.1:" + port);
                 var logs = new List<string>();
                 Application.logMessageReceived += (text, stack, type) => logs.Add(text);
@@ -126,7 +127,7 @@ namespace Tests
                 test.go = player;
 
                 Engine.Run(1f);
-                Environment.SetEnvironmentVariable("UNITY_HOSTS", null);
+                Environment.SetEnvironmentVariable("UNITY_HOSTS", hosts);
                 float duration = player.Info.GetDurationMs();
                 Assert.InRange(duration, Seconds(50) * 1000 - 10, Seconds(50) * 1000 + 10);
                 Assert.Contains(duration.ToString(), logs);
