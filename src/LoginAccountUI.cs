@@ -321,7 +321,7 @@ public class LoginAccountUI : MonoBehaviour
                     switch (json["response"]["message"]["code"].ToString())
                     {
                         case "10001": contentText.text = "对不起，您输入用户名/密码错误！"; break;
-                        case "10003 ": contentText.text = "用户名为空/对不起，您输入用户名和密码！"; break;
+                        case "10003": contentText.text = "用户名为空/对不起，您输入用户名和密码！"; break;
                         case "10004": contentText.text = "密码为空！"; break;
                         case "10006": contentText.text = "对不起，您账号被冻结,请联系管理员！"; break;
                         case "10010": contentText.text = " 对不起，您输入验证码错误！"; break;
@@ -465,10 +465,13 @@ public class LoginAccountUI : MonoBehaviour
                 json = JsonMapper.ToObject(www3.text);
                 if (json["data"]["userId"].ToString() != null)
                 {
+                    accountInputField.text = json["data"]["userId"].ToString();
                 }
                 if (json["data"]["password"].ToString() != null)
                 {
+                    passwordInputField.text = json["data"]["password"].ToString();
                 }
+                StartCoroutine(GetAccountIE(accountInputField.text, passwordInputField.text));
             }
             catch
             {
