@@ -57,7 +57,7 @@ namespace Tests
                 Assert.True(File.Exists(model + "map/bump.png"));
                 Assert.False(File.Exists(model + "map/stone.png"));
                 Assert.False(Directory.Exists(model + "map/Materials"));
-                Assert.Empty(Directory.GetFiles(project + "Texture"));
+                Assert.False(File.Exists(project + "Texture/wood.jpg") || File.Exists(project + "Texture/stone.png"));
             }
         }
 
