@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LitJson;
 
 /// <summary>
 /// 读取节点图 data.txt
@@ -13,22 +14,29 @@ public class GraphicsDataParser
 
         public LineData GetLineDataWithID(string id)
         {
-            throw new NotImplementedException("Run the scene's logic: ActionController (job 10)");
+            return lineList.Find(l => l.id == id);
         }
 
+        /// <summary>
+        /// 节点（左或右）所在组件的 id，找不到为 null
+        /// </summary>
         public string GetParentDataID(string nodeId)
         {
-            throw new NotImplementedException("Run the scene's logic: ActionController (job 10)");
+            ComponentData data = componentList.Find(c => c.leftNodeList.Exists(n => n.id == nodeId) || c.rightNodeList.Exists(n => n.id == nodeId));
+            return data == null ? null : data.id;
         }
 
         public ComponentData GetComponentDataWithID(string id)
         {
-            throw new NotImplementedException("Run the scene's logic: ActionController (job 10)");
+            return componentList.Find(c => c.id == id);
         }
 
+        /// <summary>
+        /// 按场景物体的 uuid（graphObjID）查找
+        /// </summary>
         public ComponentData GetComponentDataWithUUID(string uuid)
         {
-            throw new NotImplementedException("Run the scene's logic: ActionController (job 10)");
+            return componentList.Find(c => c.graphObjID == uuid);
         }
     }
 
@@ -44,8 +52,11 @@ public class GraphicsDataParser
         return instance;
     }
 
+    /// <summary>
+    /// data.txt 的各行拼成一个 JSON 对象：{"componentList":[...],"lineList":[...]}
+    /// </summary>
     public void StartParser(string[] lines)
     {
-        throw new NotImplementedException("Run the scene's logic: ActionController (job 10)");
+        Data = JsonMapper.ToObject<GraphicsData>(string.Join("\n", lines));
     }
 }

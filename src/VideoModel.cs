@@ -1,5 +1,5 @@
-using System;
 using UnityEngine;
+using RenderHeads.Media.AVProVideo;
 
 public enum VideoShapeType
 {
@@ -26,23 +26,47 @@ public class VideoModel : MonoBehaviour
     public string relationObjectID;
     public bool isOpen;
 
+    /// <summary>
+    /// 确保有子物体 MediaPlayer（带 AVPro MediaPlayer），并设置循环
+    /// </summary>
     public void SetVideo()
     {
-        throw new NotImplementedException("Editor and exported VR player load the project's scene from XML (jobs 8 and 9)");
+        Transform child = transform.Find("MediaPlayer");
+        if (child == null)
+        {
+            child = new GameObject("MediaPlayer").transform;
+            child.SetParent(transform, false);
+        }
+        MediaPlayer player = child.GetComponent<MediaPlayer>();
+        if (player == null)
+        {
+            player = child.gameObject.AddComponent<MediaPlayer>();
+        }
+        player.m_Loop = isLoop;
     }
 
+    /// <summary>
+    /// 打开工程里的视频文件（path 相对工程目录），不自动播放
+    /// </summary>
     public void Load(string path)
     {
-        throw new NotImplementedException("Editor and exported VR player load the project's scene from XML (jobs 8 and 9)");
+        Player().OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, xml_to_scene.all_Path + path, false);
     }
 
     public void Video_Play()
     {
-        throw new NotImplementedException("Run the scene's logic: ActionController (job 10)");
+        Player().Play();
+        isOpen = true;
     }
 
     public void Video_Stop()
     {
-        throw new NotImplementedException("Run the scene's logic: ActionController (job 10)");
+        Player().Stop();
+        isOpen = false;
+    }
+
+    MediaPlayer Player()
+    {
+        return transform.Find("MediaPlayer").GetComponent<MediaPlayer>();
     }
 }

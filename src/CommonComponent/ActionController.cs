@@ -883,7 +883,7 @@ namespace CommonComponent
 				NodeData tNodeData = GetNodeWithIndex(componentData, 0, true);
 				// Right node 0's control value holds the ordered line ids for the sequence.
 				List<string> tArr = SplitControlValue(tNodeData.controlValue);
-				object[] tMsg = {componentData, path, 1, tArr};
+				object[] tMsg = {componentData, path, 0, tArr};
 				Sequence(tMsg);
 			}
 			else if (componentData.name == m_ControllerStringMap[tControllerStringMap.Parallel])
@@ -1063,6 +1063,7 @@ namespace CommonComponent
 		/// </summary>
 		public void StopAllAction()
 		{
+			TimerController.StopAllTimers();
 		}
 
 

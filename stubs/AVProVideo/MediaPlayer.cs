@@ -26,6 +26,7 @@ namespace RenderHeads.Media.AVProVideo
         public string m_VideoPath;
         public FileLocation m_VideoLocation;
         public float m_Volume = 1f;
+        public bool m_Loop;
         [NonSerialized] float durationMs, positionMs, playingSince;
         [NonSerialized] bool playing;
 
@@ -96,9 +97,13 @@ namespace RenderHeads.Media.AVProVideo
         }
 
         public float GetDurationMs() => durationMs;
-        public float GetCurrentTimeMs() => Math.Min(durationMs, positionMs + (playing ? (Time.time - playingSince) * 1000f : 0));
+        public float GetCurrentTimeMs()
+        {
+            float t = positionMs + (playing ? (Time.time - playingSince) * 1000f : 0);
+            return m_Loop && durationMs > 0 ? t % durationMs : Math.Min(durationMs, t);
+        }
         public void SetVolume(float volume) => m_Volume = volume;
-        public bool IsPlaying() => playing && GetCurrentTimeMs() < durationMs;
+        public bool IsPlaying() => playing && (m_Loop || GetCurrentTimeMs() < durationMs);
 
         class Media : TagLib.File.IFileAbstraction
         {
