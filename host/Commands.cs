@@ -56,6 +56,7 @@ namespace Host
                 case "down":
                     Input.PressMouse(button);
                     EventSystem.current.hovered = go;
+                    EventSystem.current.SetSelectedGameObject(null); // a press deselects; a Selectable selects itself again
                     ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
                     break;
                 case "up":

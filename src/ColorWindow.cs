@@ -130,11 +130,11 @@ public class ColorWindow : MonoBehaviour
                 col = obj.GetComponent<Light>().color;
                 break;
         }
-        // Shown with two decimals, e.g. r = 0.5 gives "127.50".
-        input_R.text = (col.r * 255f).ToString("#0.00");
-        input_G.text = (col.g * 255f).ToString("#0.00");
-        input_B.text = (col.b * 255f).ToString("#0.00");
-        input_A.text = (col.a * 255f).ToString("#0.00");
+        // Shown as whole numbers, e.g. r = 0.5 gives "128".
+        input_R.text = (col.r * 255f).ToString("#0");
+        input_G.text = (col.g * 255f).ToString("#0");
+        input_B.text = (col.b * 255f).ToString("#0");
+        input_A.text = (col.a * 255f).ToString("#0");
         previewImage.color = new Color(col.r, col.g, col.b, col.a);
         this.gameObject.SetActive(true);
     }

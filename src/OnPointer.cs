@@ -18,6 +18,7 @@ public class OnPointer : MonoBehaviour,IDragHandler,IPointerDownHandler,IPointer
     {
         if (isBo)
         {
+            mouseManager.isMouseRightDown = true;
         }
     }
 

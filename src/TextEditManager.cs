@@ -17,14 +17,34 @@ public class TextEditManager : MonoBehaviour
         public GameObject operationObj;
         public List<DataModel> dataModelList = new List<DataModel>();
 
+        /// <summary>
+        /// 选中：只显示该对象的缩放遮罩
+        /// </summary>
         public void SelectObj(EditObj editObj)
         {
-            throw new NotImplementedException("2D layer items, graph-box resize, colour dialog, menu highlight, measuring guides (jobs 14 to 18)");
+            foreach (Transform child in container)
+            {
+                EditObj item = child.GetComponent<EditObj>();
+                if (item != null && item.mask != null)
+                {
+                    item.mask.SetActive(item == editObj);
+                }
+            }
         }
 
+        /// <summary>
+        /// 容器高度：至少 containerSize.y，向下长到最低的对象（对象以左上角为轴心，y 向下为负）
+        /// </summary>
         public void SetContainerHeight()
         {
-            throw new NotImplementedException("2D layer items, graph-box resize, colour dialog, menu highlight, measuring guides (jobs 14 to 18)");
+            float height = containerSize.y;
+            foreach (Transform child in container)
+            {
+                float bottom = child.GetComponent<RectTransform>().sizeDelta.y - child.localPosition.y;
+                height = Mathf.Max(height, bottom);
+            }
+            RectTransform rect = container.GetComponent<RectTransform>();
+            rect.sizeDelta = new Vector2(rect.sizeDelta.x, height);
         }
     }
 
