@@ -93,6 +93,7 @@ namespace Tests
                 Assert.False(item.isDown);
                 Do("mouse 100 100");
                 Assert.Equal(new Vector3(300, -40, 0), item.transform.localPosition);
+                Assert.Equal(new Vector2(300, 160), Size(text));
             }
         }
 
