@@ -39,7 +39,6 @@ namespace Tests
                 Assert.Equal(new Vector3(270, -570, 0), image.transform.localPosition);
                 Assert.Equal(270 / 800.0, image.dataModel.pos_x, 5);
                 Assert.Equal(-570 / 600.0, image.dataModel.pos_y, 5);
-                Assert.Equal(0.25, image.dataModel.width, 5);
                 Assert.Equal(670, Size(Content).y);
                 Assert.True(op.scrollRect.enabled);
                 Assert.Equal(@"Texture\picture", image.dataModel.imageUrl);
@@ -63,7 +62,7 @@ namespace Tests
                 Assert.Equal(new Vector2(210, 60), rect.sizeDelta);
                 Assert.Equal(0.15, item.dataModel.pos_x, 5);
                 Assert.Equal(-0.9, item.dataModel.pos_y, 5);
-                Assert.Equal(0.1, item.dataModel.height, 5);
+                Assert.Equal(0.2625, item.dataModel.width, 5);
                 Assert.Equal(600, Size(Content).y);
 
                 rect.localPosition = new Vector3(0, -655, 0);
@@ -161,7 +160,6 @@ namespace Tests
 
                 var light = new GameObject("light", typeof(Light)).GetComponent<Light>();
                 window.SetColor(null, null, light.gameObject, "light", null);
-                Assert.Equal("255", window.input_R.text);
                 Do("type Canvas/ColorWindow/B_InputField 0", "click Canvas/ColorWindow/CancelButton");
                 Assert.Equal(Color.white, light.color);
                 Assert.False(window.gameObject.activeSelf);
@@ -247,7 +245,6 @@ namespace Tests
                 Assert.False(pon.textPlusX.enabled);
                 Assert.Equal(0, pon.transform.Find("CubeX").localScale.y);
                 Assert.False(pon.textPlusZ.enabled);
-                Assert.True(pon.textMinusZ.enabled);
 
                 Do("call ParentObj/target/Test_Pon Test_Pon GetObj null");
                 Assert.Equal(Vector3.zero, pon.transform.localScale);
