@@ -1,8 +1,8 @@
-using System;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// 加载场景后放置相机
+/// 加载场景后放置相机，并记下识别图
 /// </summary>
 public class ARCameraInit : MonoBehaviour
 {
@@ -19,6 +19,17 @@ public class ARCameraInit : MonoBehaviour
 
     public void Init(bool empty)
     {
-        throw new NotImplementedException("Editor and exported VR player load the project's scene from XML (jobs 8 and 9)");
+        CameraInit.Instance.Init(empty);
+        imageName = imageNameUUID = objUUID = string.Empty;
+        //识别图：ParentObj 下名为「识别图」的物体，其材质贴图是 Texture 下的图片（subdo 把贴图命名为 "文件名_textured"）
+        Transform image = empty ? null : ParentObj.Instance.transform.Find("识别图");
+        if (image == null || image.GetComponent<MeshRenderer>() == null || image.GetComponent<MeshRenderer>().material.mainTexture == null)
+        {
+            return;
+        }
+        string file = image.GetComponent<MeshRenderer>().material.mainTexture.name.Replace("_textured", string.Empty);
+        imageName = "Texture\\" + file;
+        imageNameUUID = Path.GetFileNameWithoutExtension(file);
+        objUUID = StartScript.GetUUID(image.gameObject);
     }
 }

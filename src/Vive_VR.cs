@@ -77,6 +77,8 @@ public class Vive_VR : MonoBehaviour {
 
         cyderel.xml_to_scene_op.path = Application.dataPath + "/" + name;
         cyderel.xml_to_scene_op.all_path = Application.dataPath + "/";
+        // 播放器里工程文件就在 dataPath 下（贴图、音频按 btn_path 记录和查找）
+        EditProjectUI.btn_path = Application.dataPath + "/";
 
 		xml_to_scene._a ("cyderel.xml_to_scene_op","active",null);
     }

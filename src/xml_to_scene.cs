@@ -413,7 +413,7 @@ public class xml_to_scene : MonoBehaviour
             {
                 if (System.IO.Path.GetExtension(file) == ".jpg" || System.IO.Path.GetExtension(file) == ".png")
                 {
-                    dirss.Add("file://" + file);
+                    dirss.Add("file://" + dirPath + System.IO.Path.GetFileName(file));
                 }
             } 
         }
