@@ -93,7 +93,7 @@ namespace Host
             for (int i = 0; i <= 7; i++)
             {
                 var page = Add<Button>(grid, i == 0 ? "PageButtonObj" : "PageButton" + i).gameObject;
-                Add<Text>(page, "Text");
+                Add<Text>(page, "Text").text = i.ToString();
                 page.SetActive(false);
                 if (i > 0) component.totalPageObjList.Add(page);
                 if (i == 2) Add<Text>(grid, "Text1").gameObject.SetActive(false);

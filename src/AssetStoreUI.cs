@@ -280,6 +280,7 @@ public class AssetStoreUI : MonoBehaviour
                 }
                 else
                 {
+                    SetCurrentPage(value, totalPage, true);
                     foreach (var _totalPageObjList in totalPageObjList)
                     {
                         if (_totalPageObjList.transform.Find("Text").GetComponent<Text>().text == value.ToString())
@@ -609,10 +610,12 @@ public class AssetStoreUI : MonoBehaviour
         foreach (var _totalPageObjList in totalPageObjList)
         {
             var but = _totalPageObjList.GetComponent<Button>();
-            var value = int.Parse(_totalPageObjList.transform.Find("Text").GetComponent<Text>().text);
+            but.interactable = true;
             but.onClick.RemoveAllListeners();
             but.onClick.AddListener(() =>
             {
+                // 按钮上当前显示的页数（翻页后按钮会重新编号）
+                var value = int.Parse(_totalPageObjList.transform.Find("Text").GetComponent<Text>().text);
                 foreach (var pageObj in totalPageObjList)
                 {
                     pageObj.GetComponent<Button>().interactable = true;
