@@ -1,6 +1,7 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
+using ZXing;
+using ZXing.QrCode;
 
 /// <summary>
 /// 显示发布地址的二维码
@@ -9,6 +10,25 @@ public class ARmyqr : MonoBehaviour
 {
     public void show(string url)
     {
-        throw new NotImplementedException("Publish an AR project (job 22)");
+        BarcodeWriterPixelData writer = new BarcodeWriterPixelData
+        {
+            Format = BarcodeFormat.QR_CODE,
+            Options = new QrCodeEncodingOptions { Width = 256, Height = 256, Margin = 1 }
+        };
+        ZXing.Rendering.PixelData data = writer.Write(url);
+        //PixelData 按 BGRA 从上到下，贴图的第 0 行在下
+        Color32[] colors = new Color32[data.Width * data.Height];
+        for (int y = 0; y < data.Height; y++)
+        {
+            for (int x = 0; x < data.Width; x++)
+            {
+                int i = (y * data.Width + x) * 4;
+                colors[(data.Height - 1 - y) * data.Width + x] = new Color32(data.Pixels[i + 2], data.Pixels[i + 1], data.Pixels[i], data.Pixels[i + 3]);
+            }
+        }
+        Texture2D texture = new Texture2D(data.Width, data.Height, TextureFormat.RGBA32, false);
+        texture.SetPixels32(colors);
+        texture.Apply();
+        GetComponent<RawImage>().texture = texture;
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace cyderel
@@ -8,14 +7,27 @@ namespace cyderel
     /// </summary>
     public class ar_post_op : MonoBehaviour
     {
+        public static int cancall = 0;
+        private static GameObject go;
+
         public static void active()
         {
-            throw new NotImplementedException("Publish an AR project (job 22)");
+            if (cancall == 0)
+            {
+                cancall = 1;
+                go = (GameObject)Instantiate(Resources.Load("ar_post/ar_post"));
+                go.transform.SetParent(GameObject.Find("Canvas").transform, false);
+                go.name = "ar_post";
+                RectTransform rTransform = go.transform.GetComponent<RectTransform>();
+                rTransform.offsetMax = new Vector2(0, 0);//right top
+                rTransform.offsetMin = new Vector2(0, 0);//left bottom
+            }
         }
 
         public static void inactive()
         {
-            throw new NotImplementedException("Publish an AR project (job 22)");
+            cancall = 0;
+            Destroy(go);
         }
     }
 }
