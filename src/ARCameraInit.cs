@@ -28,8 +28,10 @@ public class ARCameraInit : MonoBehaviour
             return;
         }
         string file = image.GetComponent<MeshRenderer>().material.mainTexture.name.Replace("_textured", string.Empty);
-        imageName = "Texture\\" + file;
-        imageNameUUID = Path.GetFileNameWithoutExtension(file);
         objUUID = StartScript.GetUUID(image.gameObject);
+        imageNameUUID = objUUID != string.Empty ? objUUID : Path.GetFileNameWithoutExtension(file);
+        //发布用的临时识别图（工程目录下，发布后由删除队列删掉）
+        imageName = imageNameUUID + Path.GetExtension(file);
+        File.Copy(EditProjectUI.btn_path + "Texture\\" + file, EditProjectUI.btn_path + imageName, true);
     }
 }

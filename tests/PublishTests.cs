@@ -35,7 +35,7 @@ namespace Tests
             }
             File.WriteAllText(EditProjectUI.btn_pathorname, Scene);
             Engine.Run(8);
-            Assert.Equal("Texture\\blank.png", ARCameraInit.Instance.imageName);
+            Assert.Equal("img-1.png", ARCameraInit.Instance.imageName);
             cyderel.ar_post_op.cancall = 0;
             return ws;
         }
@@ -47,7 +47,7 @@ namespace Tests
         /// <summary>Runs frames until the upload has reached the service.</summary>
         static void UntilUploaded(WebService web)
         {
-            for (int i = 0; i < 600 && !File.Exists(web.Data + "/published/10001/demo/blank.zip"); i++) Engine.Frame();
+            for (int i = 0; i < 600 && !File.Exists(web.Data + "/published/10001/demo/img-1.zip"); i++) Engine.Frame();
         }
 
         static string Decode(Texture2D t)
@@ -75,8 +75,8 @@ namespace Tests
                 Engine.Run(8);
 
                 Assert.False(File.Exists(published + "old.zip"));
-                Assert.Equal(image, File.ReadAllBytes(published + "blank.png"));
-                using (var zip = new ZipFile(published + "blank.zip"))
+                Assert.Equal(image, File.ReadAllBytes(published + "img-1.png"));
+                using (var zip = new ZipFile(published + "img-1.zip"))
                 {
                     var names = zip.Cast<ZipEntry>().Select(e => e.Name).ToList();
                     Assert.Contains("demo.xml", names);
@@ -93,8 +93,9 @@ namespace Tests
                 Assert.Matches("^" + web.Url + "/arvr-web/ar/donelist\\?token=\\w+&userId=10001&proName=demo$", Decode((Texture2D)qr.GetComponent<RawImage>().texture));
                 Assert.Equal(1, Requests("/arvr-web/ar/donelist"));
                 Assert.Null(Engine.FindPath(Panel));
-                Assert.False(File.Exists(Project("blank.zip")));
-                Assert.False(File.Exists(Project(ARCameraInit.Instance.imageName.Replace('\\', '/')))); // the image ar_post queued
+                Assert.False(File.Exists(Project("img-1.zip")));
+                Assert.False(File.Exists(Project("img-1.png")));
+                Assert.True(File.Exists(Project("Texture/blank.png")));
             }
         }
 
@@ -108,7 +109,7 @@ namespace Tests
             using (var web = new WebService())
             using (var ws = Open(web, "demo"))
             {
-                string zip = web.Data + "/published/10001/demo/blank.zip";
+                string zip = web.Data + "/published/10001/demo/img-1.zip";
                 cyderel.ar_post_op.active();
                 UntilUploaded(web);
                 File.Move(zip, ws.Root + "/away.zip");
@@ -124,7 +125,7 @@ namespace Tests
                 Assert.Equal(stop, File.Exists(Project("error.txt")));
                 if (stop) Assert.Contains("/arvr-web/ar/donelist?token=", File.ReadAllText(Project("error.txt")));
                 Assert.Null(Engine.FindPath(Panel));
-                Assert.False(File.Exists(Project("blank.zip")));
+                Assert.False(File.Exists(Project("img-1.zip")));
             }
         }
 
@@ -139,7 +140,7 @@ namespace Tests
                 Engine.Run(8);
                 Assert.True(Workspace.Find(Panel + "/RetryUI").activeSelf);
                 Assert.Equal(new[] { 1, 1, 0 }, new[] { Requests("/arvr-web/ar/delete"), Requests("/arvr-web/ar/publish"), Requests("/arvr-web/ar/donelist") });
-                Assert.True(File.Exists(Project("blank.zip")));
+                Assert.True(File.Exists(Project("img-1.zip")));
 
                 Commands.Execute("click " + Panel + "/RetryUI/RetryButton");
                 Assert.False(Workspace.Find(Panel + "/RetryUI").activeSelf);
@@ -150,7 +151,7 @@ namespace Tests
                 Commands.Execute("click " + Panel + "/RetryUI/ColseButton");
                 Engine.Frame();
                 Assert.Null(Engine.FindPath(Panel));
-                Assert.False(File.Exists(Project("blank.zip")));
+                Assert.False(File.Exists(Project("img-1.zip")));
                 Assert.Equal(0, cyderel.ar_post_op.cancall);
             }
         }

@@ -164,7 +164,8 @@ namespace Tests
                     N("Off", "Light", "(0,1,0)", "class1=\"UnityEngine.Light\" i=\"1\" t=\"2\" e=\"False\" b=\"1\" sh=\"2\" ss=\"1\" c=\"RGBA(1,x)\" ra=\"10\" sa=\"30\"", active: "False")),
                     "demo.xml\n0\n0\n0\n0\n0\n0\n", true);
                 var ar = ARCameraInit.Instance;
-                Assert.Equal(new[] { "Texture\\wall.png", "wall", "img-1" }, new[] { ar.imageName, ar.imageNameUUID, ar.objUUID });
+                Assert.Equal(new[] { "img-1.png", "img-1", "img-1" }, new[] { ar.imageName, ar.imageNameUUID, ar.objUUID });
+                Assert.True(File.Exists(EditProjectUI.btn_path + ar.imageName));
                 Near(new Vector3(0, 1, -10), lightCamera.fc.transform.position);
 
                 var glass = Workspace.Find("ParentObj/Glass");
