@@ -215,6 +215,7 @@ public class EditorControl : MonoBehaviour
             }
             name = var;
             sum = 0;
+            name_Dic[go] = null; //不和自己比较
             while (name_Dic.ContainsValue(name))
             {
                 name = var + sum++;

@@ -132,7 +132,7 @@ public class RotationNode : MonoBehaviour
 
         previewButton.onClick.AddListener(delegate
         {
-            if (rotationObj.activeSelf)
+            if (null != rotationObj && rotationObj.activeSelf)
             {
                 newRotationObj.transform.localRotation = rotationObj.transform.localRotation;
                 Vector3 _v = new Vector3(rotationV3.x - rotationObj.transform.localRotation.x, rotationV3.y - rotationObj.transform.localRotation.y,

@@ -1,0 +1,243 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The node editors of the UI scene, opened as a graph node's buttons open them, on objects of a loaded project.</summary>
+    public class EditorTests
+    {
+        // a long-form node (Transform values in the loader's order) with its uuid field "NAME-1"
+        static string N(string name, string tag, string p) =>
+            $"<node name=\"{name}\" tag=\"{tag}\" layer=\"0\" active=\"True\" class0=\"UnityEngine.Transform\" p=\"{p}\" r=\"(0,0,0)\" s=\"(1,1,1)\">{(name.Contains("uuid") ? "" : N("uuid:" + name + "-1", "Untagged", "(0,0,0)"))}</node>";
+
+        /// <summary>The UI scene on a project with Box (1,2,3), Ball and Lamp (4,0,0); returns a graph node.</summary>
+        static Node Editor(Workspace w)
+        {
+            string dir = w.Root + "/demo/";
+            foreach (var d in new[] { "Texture", "Data" }) Directory.CreateDirectory(dir + d);
+            File.WriteAllText(dir + "demo.xml", "<root>" + N("Box", "Model", "(1,2,3)") + N("Ball", "Model", "(0,5,0)") + N("Lamp", "Light", "(4,0,0)") + "</root>");
+            EditProjectUI.btn_path = dir;
+            cyderel.xml_to_scene_op.path = dir + "demo.xml";
+            Hitinfo.is_Init = false;
+            Engine.LoadScene("UI");
+            Engine.Run(8);
+            return new GameObject("node", typeof(Node)).GetComponent<Node>();
+        }
+
+        const string Ui = "Canvas/NodeUI/", P = "PositionNode/", PT = P + "PositionText/Position", R = "RotationNode/", E = "EditorControl/", O = E + "OptionValuesUI/", Grid = E + "GlobalUI/Mask/ParentGrid";
+        static T Get<T>(string path) => Workspace.Find(Ui + path).GetComponent<T>();
+        static EditorControl Ed => Get<EditorControl>("EditorControl");
+        static void Type(string path, string text)
+        {
+            var field = Get<InputField>(path);
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+            Engine.Frame();
+        }
+        static void Select(string path, int i) { Get<Dropdown>(path).value = i; Engine.Frame(); }
+        static void Click(string path) { Get<Button>(path).onClick.Invoke(); Engine.Frame(); }
+        static string[] Texts(string prefix, params string[] fields) => fields.Select(f => Get<InputField>(prefix + f + "InputField").text).ToArray();
+        static object[] Values(VectorData v) => new object[] { v.vector_x_Value, v.vector_y_Value, v.vector_z_Value, v.time_Value, v.ease_Value, v.rotation_Type, v.rotation_uuid };
+        static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
+
+        [Fact]
+        public void MoveNodeEditor()
+        {
+            using (var w = new Workspace())
+            {
+                var node = Editor(w);
+                var box = Workspace.Find("ParentObj/Box");
+                Get<PositionNode>("PositionNode").Open(box, node.gameObject);
+                Engine.Frame();
+                Assert.Equal(new[] { "1.00", "2.00", "3.00" }, Texts(P + "Initial", "X", "Y", "Z"));
+                Type(PT + "XInputField", "5");
+                Type(PT + "YInputField", "abc"); // not a number: 0
+                Type(PT + "ZInputField", "-2");
+                Type(P + "TimeInputField", "1");
+                Select(P + "EaseDropdown", 2);
+                Click(P + "PreviewButton");
+                var copy = Workspace.Find("NodeParentObj").transform.GetChild(1);
+                Engine.Run(0.5f);
+                Assert.InRange(copy.position.x, 0.2f, 0.8f); // 匀减速 (InQuad) from (-1,2,-3): a quarter of the way
+                Engine.Run(0.6f);
+                Near(new Vector3(5, 0, -2), copy.position);
+                Click(P + "CloseButton");
+                Assert.Equal(new object[] { 5.0, 0.0, -2.0, 1.0, "匀减速", null, null }, Values(node.data.vectorData));
+
+                // reopened: the stored values; then toward Lamp, the third object of TopFrameUI.typeDic
+                Get<PositionNode>("PositionNode").Open(box, node.gameObject);
+                Engine.Frame();
+                Assert.Equal(new[] { "5", "0", "-2", "1" }, Texts(PT, "X", "Y", "Z").Append(Get<InputField>(P + "TimeInputField").text));
+                Assert.Equal(2, Get<Dropdown>(P + "EaseDropdown").value);
+                Select(P + "PositionTypeDropdown", 1);
+                Assert.Equal(new[] { "Box", "Ball", "Lamp" }, Get<Dropdown>(P + "PositionObjDropdown").options.Select(o => o.text));
+                Select(P + "PositionObjDropdown", 2);
+                Click(P + "PreviewButton");
+                Click(P + "CloseButton");
+                Assert.Equal(new object[] { 4.0, 0.0, 0.0, 1.0, "匀减速", "2", "Lamp-1" }, Values(node.data.vectorData));
+            }
+        }
+
+        [Fact]
+        public void RotateNodeEditor()
+        {
+            using (var w = new Workspace())
+            {
+                var node = Editor(w);
+                var box = Workspace.Find("ParentObj/Box");
+                var editor = Get<RotationNode>("RotationNode");
+                editor.Init(); // the graph node's button lists the scene's objects, then opens the editor
+                editor.Open(box, node.gameObject);
+                Engine.Frame();
+                Type(R + "RotationYInputField", "90");
+                Type(R + "TimeInputField", "1");
+                Select(R + "EaseDropdown", 1);
+                Click(R + "PreviewButton");
+                var preview = Workspace.Find("NodeParentObj").transform;
+                Engine.Run(1.1f);
+                Assert.Equal(90f, preview.GetChild(1).eulerAngles.y, 2);
+
+                // around Lamp (4,0,0): the copy of Box (1,2,3) orbits it by 90° about y (the preview root is turned 180°)
+                Select(R + "RotationTypeDropdown", 1);
+                Select(R + "RotationObjDropdown", 2);
+                Click(R + "PreviewButton");
+                Engine.Run(1.1f);
+                Near(new Vector3(-7, 2, -3), preview.Find("New Game Object").GetChild(0).position);
+                Click(R + "CloseButton");
+                Assert.Equal(new object[] { 0.0, 90.0, 0.0, 1.0, "加速后回弹", "2", "Lamp-1" }, Values(node.data.vectorData));
+
+                Engine.Frame();
+                editor.Init();
+                editor.Open(box, node.gameObject);
+                Engine.Frame();
+                Assert.Equal(new[] { "0", "90", "0", "1" }, Texts(R + "Rotation", "X", "Y", "Z").Append(Get<InputField>(R + "TimeInputField").text));
+                Assert.Equal(new[] { 1, 1, 2 }, new[] { "Ease", "RotationType", "RotationObj" }.Select(d => Get<Dropdown>(R + d + "Dropdown").value));
+                Select(R + "RotationTypeDropdown", 0); // back to by axes
+                Click(R + "CloseButton");
+                Assert.Equal("1", node.data.vectorData.rotation_Type);
+            }
+        }
+
+        static Transform[] Globals() => Workspace.Find(Ui + Grid).transform.Cast<Transform>().Skip(1).ToArray();
+        static string G(int i, string field) => Grid + "/" + Globals()[i].name + "/" + field;
+        static void AddGlobals(int count)
+        {
+            Ed.OptionValuesOpen(new GameObject("n", typeof(Node)), -8);
+            Engine.Frame();
+            for (int i = 0; i < count; i++) Click(E + "GlobalUI/ButtonImage/AddButton");
+        }
+
+        /// <summary>Loop, delay or comparison on a new node (its text), the typed value and the global picked.</summary>
+        static NodeData Input(string label, string value, int global = -1)
+        {
+            var node = new GameObject("n", typeof(Node), typeof(Text));
+            node.GetComponent<Text>().text = label;
+            Ed.InputValuesOpen(node.GetComponent<Text>(), node);
+            Engine.Frame();
+            if (global >= 0) Select(E + "InputValuesUI/InputDropdown", global);
+            Type(E + "InputValuesUI/ValueInputField", value);
+            Click(E + "InputValuesUI/ConfirmButton");
+            return node.GetComponent<Node>().data;
+        }
+
+        /// <summary>Arithmetic: each operand a typed value (string) or a global (its index).</summary>
+        static string Calc(Node node, int op, params object[] operands)
+        {
+            Ed.OptionValuesOpen(node.gameObject, op);
+            Engine.Frame();
+            string[] names = { "Result", "Value1", "Value2" };
+            for (int i = 0; i < 3; i++)
+            {
+                Select(O + "OptionDropdown" + (i + 1), operands[i] is int ? 1 : 0);
+                if (operands[i] is int g) Select(O + names[i] + "/" + names[i] + "Dropdown", g);
+                else Type(O + names[i] + "/" + names[i] + "InputField", (string)operands[i]);
+            }
+            Click(O + "ConfirmButton");
+            return node.data.controlValue;
+        }
+
+        [Fact]
+        public void ControllerValueEditor()
+        {
+            using (var w = new Workspace())
+            {
+                var node = Editor(w);
+                AddGlobals(3);
+                Assert.Equal(new[] { "变量", "变量0", "变量1" }, Ed.name_Dic.Values);
+                Type(G(1, "NameInputField"), "a");
+                Type(G(2, "NameInputField"), "a");
+                Type(G(0, "ValueInputField"), "5");
+                Assert.Equal(new[] { "变量", "a", "a0" }, Ed.name_Dic.Values);
+                Get<Toggle>(G(0, "Toggle")).isOn = true;
+                Get<Toggle>(G(1, "Toggle")).isOn = true; // unticks the first
+                Click(E + "GlobalUI/ButtonImage/DeleteButton");
+                Engine.Frame();
+                var uuid = Globals().Select(g => g.name).ToArray();
+                Assert.Equal(new[] { "变量", "a0" }, Ed.name_Dic.Values);
+
+                var loop = Input("循环：1次", "3");
+                var delay = Input("定时：1秒", "1.5");
+                var compare = Input("大于：0执行", "7", 1);
+                Assert.Equal(new[] { "循环：3次", "3", "定时：1.5秒", "1.5", "大于：7执行", uuid[1] + "&|u7" },
+                    new[] { loop.nodeName, loop.controlValue, delay.nodeName, delay.controlValue, compare.nodeName, compare.controlValue });
+                Assert.Equal(uuid[0] + "&|u变量&|nvalue1&|u9&|n" + uuid[1] + "&|ua0&|n", Calc(node, -11, 0, "9", 1));
+                Assert.Equal("/", Get<Text>(O + "Text2").text);
+
+                // a sequence's lines: 移动 up, then 显示 down
+                node.data.controlValue = "l1&|u显示&|nl2&|u隐藏&|nl3&|u移动&|n";
+                Ed.OrderValuesOpen(node.gameObject);
+                Engine.Frame();
+                var rows = Workspace.Find(Ui + E + "OrderValuesUI/Scroll View/Viewport/Content").transform;
+                rows.GetChild(3).GetComponent<Button>().onClick.Invoke();
+                Click(E + "OrderValuesUI/UpButton");
+                rows.GetChild(1).GetComponent<Button>().onClick.Invoke();
+                Click(E + "OrderValuesUI/DownButton");
+                Assert.Equal(new[] { "1移动", "2显示", "3隐藏" }, rows.Cast<Transform>().Skip(1).Select(r => r.Find("Text").GetComponent<Text>().text + r.Find("NameText").GetComponent<Text>().text));
+                Click(E + "OrderValuesUI/ConfirmButton");
+                Assert.Equal("l3&|u移动&|nl1&|u显示&|nl2&|u隐藏&|n", node.data.controlValue);
+
+                Ed.GlobalDate();
+                Engine.LoadScene("UI");
+                Assert.Equal(new[] { uuid[0] + "变量5", uuid[1] + "a00" }, Ed.name_Dic.Select(p => p.Key.name + p.Value + p.Key.transform.Find("ValueInputField").GetComponent<InputField>().text));
+            }
+        }
+
+        [Fact]
+        public void LoopCountAndArithmeticWrittenByTheEditorRunInTheLogic()
+        {
+            string loop, calc, compare, globals;
+            using (var w = new Workspace())
+            {
+                var node = Editor(w);
+                AddGlobals(2);
+                Type(G(0, "ValueInputField"), "2");
+                Type(G(1, "ValueInputField"), "5");
+                Ed.GlobalDate();
+                loop = Input("循环：1次", "3").controlValue;
+                calc = Calc(node, -8, 0, 1, "3"); // 变量 = 变量0 + 3
+                compare = Input("等于：0执行", "8", 0).controlValue;
+                globals = string.Concat(NeedJson.Instance.GetNoisyPathList("globalDate").Select(s => s + "&|n"));
+            }
+            using (var g = new Logic(globals))
+            {
+                g.Obj("a");
+                var c = g.Obj("c");
+                var d = g.Obj("d");
+                var click = g.R("a", 0, "点击");
+                g.Line(click, g.L(g.C("loop", "循环执行").id, 0, "", loop));
+                g.Line(g.R("loop", 0), g.L("c", 0, "旋转", v: Logic.V(0, 30, 0.5, "1")));
+                g.Line(click, g.L(g.C("add", "加计算").id, 0, ""));
+                g.Line(g.R("add", 0, "", calc), g.L(g.C("eq", "等于某值执行").id, 0, "", compare));
+                g.Line(g.R("eq", 0), g.L("d", 0, "隐藏"));
+                g.Click("a");
+                Engine.Run(2);
+                Assert.Contains("result = 8", g.Log);
+                Assert.False(d.activeSelf);
+                Assert.InRange(c.transform.localEulerAngles.y, 89.9f, 90.1f);
+            }
+        }
+    }
+}
