@@ -72,11 +72,11 @@ namespace Tests
 
                 lightCamera.fc.transform.position = new Vector3(10, 0, 0);
                 Engine.Frame();
-                Assert.True(Vector3.Distance(Vector3.right, music.transform.forward) < 0.01f);
+                Assert.True((Vector3.right - music.transform.forward).magnitude < 0.01f);
                 lightCamera.tc.transform.position = new Vector3(0, 0, -10);
                 lightCamera.tc.SetActive(true);
                 Engine.Frame();
-                Assert.True(Vector3.Distance(Vector3.back, music.transform.forward) < 0.01f);
+                Assert.True((Vector3.back - music.transform.forward).magnitude < 0.01f);
             }
         }
 

@@ -17,7 +17,6 @@ namespace UnityEngine
         static readonly List<Component> all = new List<Component>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
-        static readonly List<Action> invokes = new List<Action>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly Dictionary<string, Func<Object>> assetFactories = new Dictionary<string, Func<Object>>();
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
@@ -33,7 +32,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in roots.ToList()) DestroyGameObject(go);
-            roots.Clear(); all.Clear(); coroutines.Clear(); toDestroy.Clear(); invokes.Clear();
+            roots.Clear(); all.Clear(); coroutines.Clear(); toDestroy.Clear();
             assets.Clear();
             pendingScene = null; pendingOp = null; ActiveScene = null;
             Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0;
@@ -97,7 +96,6 @@ namespace UnityEngine
                 }
             foreach (var mb in Behaviours()) if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) Call(mb, "Update");
             RunCoroutines(false);
-            foreach (var a in invokes.ToList()) a();
             foreach (var cam in all.OfType<Camera>().ToList())
                 if (!cam.destroyed && cam.isActiveAndEnabled)
                     foreach (var mb in cam.gameObject.GetComponents<MonoBehaviour>())
@@ -159,12 +157,9 @@ namespace UnityEngine
         internal static void Awaken(Component c)
         {
             if (building || c.destroyed) return;
-            if (!c.awoken)
-            {
-                c.awoken = true;
-                Call(c, "Awake");
-            }
-            if (c is Behaviour b && b.enabled && !c.destroyed && c.gameObject.activeInHierarchy) Call(c, "OnEnable");
+            if (c.awoken) return;
+            c.awoken = true;
+            Call(c, "Awake");
         }
 
         internal static void ActiveChanged(GameObject go, bool nowActive)
@@ -173,17 +168,8 @@ namespace UnityEngine
             foreach (var c in list)
             {
                 if (nowActive) { if (c.gameObject.activeInHierarchy) Awaken(c); }
-                else if (c is MonoBehaviour mb)
-                {
-                    StopCoroutines(mb, x => true);
-                    if (mb.enabled && mb.awoken) Call(mb, "OnDisable");
-                }
+                else if (c is MonoBehaviour mb) StopCoroutines(mb, x => true);
             }
-        }
-
-        internal static void EnabledChanged(Behaviour b, bool on)
-        {
-            if (on) Awaken(b); else if (b.awoken) Call(b, "OnDisable");
         }
 
         internal static void DestroyGameObject(GameObject go)
@@ -200,7 +186,6 @@ namespace UnityEngine
         {
             if (c.destroyed) return;
             if (c is MonoBehaviour mb) StopCoroutines(mb, x => true);
-            if (c.awoken) Call(c, "OnDestroy");
             c.destroyed = true;
             all.Remove(c);
             if (!(c is Transform)) c.gameObject.components.Remove(c);
@@ -208,18 +193,6 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object obj, float delay) =>
             toDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
-
-        internal static void Invoke(MonoBehaviour mb, string method, float delay)
-        {
-            float at = Time.time + delay;
-            Action a = null;
-            a = () =>
-            {
-                if (mb.destroyed) invokes.Remove(a);
-                else if (Time.time >= at) { invokes.Remove(a); Call(mb, method); }
-            };
-            invokes.Add(a);
-        }
 
         /// <summary>Calls a message method (public or not, declared on the type or a base); exceptions are logged.</summary>
         internal static object Call(object target, string name)
@@ -378,7 +351,6 @@ namespace UnityEngine
     {
         internal AssetBundle(string file) { name = System.IO.Path.GetFileName(file); }
         public Object LoadAsset(string name) => Engine.Asset(name);
-        public void Unload(bool unloadAllLoadedObjects) { }
     }
 }
 

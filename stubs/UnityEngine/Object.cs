@@ -117,8 +117,6 @@ namespace UnityEngine
             foreach (Transform c in t) Collect(c, list, inactive);
         }
 
-        public bool CompareTag(string t) => tag == t;
-
         /// <summary>An active object by name, or by a path "a/b/c" whose first part is any active object.</summary>
         public static GameObject Find(string name)
         {
@@ -151,18 +149,8 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool on = true;
-        public bool enabled
-        {
-            get => on;
-            set
-            {
-                if (on == value) return;
-                on = value;
-                if (gameObject != null && !gameObject.isAsset && gameObject.activeInHierarchy) Engine.EnabledChanged(this, value);
-            }
-        }
-        public bool isActiveAndEnabled => on && gameObject.activeInHierarchy;
+        public bool enabled = true;
+        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -172,8 +160,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.Routine == routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
-        public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -218,7 +204,6 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Mathf.Clamp(index, 0, list.Count), this);
         }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         List<Transform> Siblings() => parentTransform != null ? parentTransform.children : Engine.RootTransforms(gameObject);
 
         /// <summary>A child by name or relative path "a/b", inactive ones included.</summary>

@@ -71,11 +71,6 @@ namespace UnityEngine
         Color32[] Pixels => pixels ?? (pixels = new Color32[width * height]);
         public void SetPixels32(Color32[] colors) => pixels = colors;
         public Color32[] GetPixels32() => Pixels;
-        public Color GetPixel(int x, int y)
-        {
-            Color32 c = Pixels[y * width + x];
-            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-        }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
         public void Apply() { }
 
@@ -205,10 +200,8 @@ namespace UnityEngine
         public float GetFloat(string name) => props.TryGetValue(name, out var f) ? Convert.ToSingle(f) : 0;
         public void SetInt(string name, int value) => props[name] = (float)value;
         public void SetTexture(string name, Texture value) => props[name] = value;
-        public Texture GetTexture(string name) => props.TryGetValue(name, out var t) ? t as Texture : null;
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
         public bool SetPass(int pass) => true;
     }
 
@@ -287,7 +280,6 @@ namespace UnityEngine
         public bool useOcclusionCulling = true;
         public float depth;
         public float fieldOfView = 60f;
-        public int cullingMask = -1;
         public RenderTexture targetTexture;
 
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
@@ -382,7 +374,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     /// <summary>Immediate-mode drawing: keeps what was drawn, shape by shape.</summary>
