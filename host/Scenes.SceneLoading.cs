@@ -42,15 +42,7 @@ namespace Host
         /// <summary>The exported VR player: Vive_VR and the scene parts the loader uses.</summary>
         static void Player()
         {
-            new GameObject("ParentObj", typeof(ParentObj));
-            new GameObject("ParentObjcopy");
-            var cameras = new GameObject("lightCamera");
-            foreach (var name in new[] { "ForwardCamera", "TopCamera", "FPSCamera" })
-                new GameObject(name, typeof(Camera)).transform.SetParent(cameras.transform, false);
-            cameras.transform.Find("TopCamera").gameObject.SetActive(false);
-            cameras.transform.Find("FPSCamera").gameObject.SetActive(false);
-            cameras.AddComponent<lightCamera>();
-            UI((Transform)null, "Canvas", typeof(Canvas));
+            SceneRoots();
             new GameObject("CameraInit", typeof(CameraInit), typeof(ARCameraInit));
 
             var vive = new GameObject("Vive_VR");

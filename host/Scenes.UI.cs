@@ -7,6 +7,21 @@ namespace Host
     {
         static void Editor()
         {
+            var canvas = SceneRoots();
+            UI(canvas, "Manager", typeof(MouseManager));
+            UI(canvas, "TopFrameUI", typeof(TopFrameUI));
+            UI(canvas, "HierarchyUI", typeof(HierarchyUI));
+            BuildSceneLoading(canvas);
+            BuildNodeEditors(canvas);
+            BuildLayerPanels(canvas);
+            BuildExportPanels(canvas);
+            BuildPublishPanels(canvas);
+            BuildManagerPanels(canvas);
+        }
+
+        /// <summary>The roots the editor and the player share: ParentObj, ParentObjcopy, the cameras, the Canvas.</summary>
+        static GameObject SceneRoots()
+        {
             new GameObject("ParentObj", typeof(ParentObj));
             new GameObject("ParentObjcopy");
             var cameras = new GameObject("lightCamera");
@@ -17,16 +32,7 @@ namespace Host
             cameras.transform.Find("TopCamera").gameObject.SetActive(false);
             cameras.transform.Find("FPSCamera").gameObject.SetActive(false);
             cameras.AddComponent<lightCamera>();
-            var canvas = UI((Transform)null, "Canvas", typeof(Canvas));
-            UI(canvas, "Manager", typeof(MouseManager));
-            UI(canvas, "TopFrameUI", typeof(TopFrameUI));
-            UI(canvas, "HierarchyUI", typeof(HierarchyUI));
-            BuildSceneLoading(canvas);
-            BuildNodeEditors(canvas);
-            BuildLayerPanels(canvas);
-            BuildExportPanels(canvas);
-            BuildPublishPanels(canvas);
-            BuildManagerPanels(canvas);
+            return UI((Transform)null, "Canvas", typeof(Canvas));
         }
 
         static partial void BuildSceneLoading(GameObject canvas);

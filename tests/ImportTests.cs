@@ -11,9 +11,7 @@ namespace Tests
         /// <summary>A new AR project made through the Project window; returns inputMessage.mypro_path.</summary>
         internal static string NewProject(Workspace ws)
         {
-            Object.DontDestroyOnLoad(new GameObject("Token", typeof(Token)));
-            Engine.LoadScene("Project");
-            Engine.Run(0.5f);
+            Workspace.OpenProjectWindow();
             Workspace.Find("Canvas/EditProjectUI/SelectProjectUI/ARButton").GetComponent<Button>().onClick.Invoke();
             Workspace.Find("Canvas/EditProjectUI/NewProjectUI/FoundButton").GetComponent<Button>().onClick.Invoke();
             Assert.StartsWith(ws.Root.Replace('/', '\\'), inputMessage.mypro_path.Replace('/', '\\'));

@@ -23,12 +23,8 @@ namespace Tests
         static Workspace Open(string kindButton)
         {
             var ws = new Workspace();
-            var token = new GameObject("GlobalTokenObject");
-            token.AddComponent<Token>();
-            UnityEngine.Object.DontDestroyOnLoad(token);
             inputMessage.mypro_path = cyderel.xml_to_scene_op.path = string.Empty;
-            Engine.LoadScene("Project");
-            Engine.Run(0.2f);
+            Workspace.OpenProjectWindow();
             if (kindButton != null) Click(W + "SelectProjectUI/" + kindButton);
             return ws;
         }

@@ -46,9 +46,7 @@ namespace Tests
         // A new VR project through the Project window; its files are written before the UI scene starts.
         static void NewProject(string xml)
         {
-            Object.DontDestroyOnLoad(new GameObject("GlobalTokenObject", typeof(Token)));
-            Engine.LoadScene("Project");
-            Engine.Run(0.5f);
+            Workspace.OpenProjectWindow();
             Workspace.Find("Canvas/EditProjectUI/SelectProjectUI/VRButton").GetComponent<Button>().onClick.Invoke();
             Workspace.Find("Canvas/EditProjectUI/NewProjectUI/FoundButton").GetComponent<Button>().onClick.Invoke();
             WriteProject(EditProjectUI.btn_path, Path.GetFileName(EditProjectUI.btn_pathorname.Replace("\\", "/")), xml);

@@ -41,6 +41,14 @@ namespace Tests
             foreach (var d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
         }
 
+        /// <summary>The Project scene as the login leaves it: the global Token object is kept across scenes.</summary>
+        public static void OpenProjectWindow()
+        {
+            UnityEngine.Object.DontDestroyOnLoad(new GameObject("GlobalTokenObject", typeof(Token)));
+            Engine.LoadScene("Project");
+            Engine.Run(0.5f);
+        }
+
         public static GameObject Find(string path) => Engine.FindPath(path) ?? throw new ArgumentException("no object " + path);
 
         public void Dispose()
