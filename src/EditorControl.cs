@@ -103,7 +103,7 @@ public class EditorControl : MonoBehaviour
 
         foreach (var item in tempList)
         {
-            string[] tempItem = item.Split(new string[] { "&|u" }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] tempItem = item.Split(new string[] { "&|u" }, System.StringSplitOptions.None);
 
             InstantiateGlobal(tempItem[0], tempItem[1],tempItem[2]);
         }
@@ -354,7 +354,7 @@ public class EditorControl : MonoBehaviour
             {
                 for (int i = 0; i < lo.Count; i++)
                 {
-                    if (lo[i].name.Contains(new List<string>(str_Dic.Values)[0]))
+                    if (lo[i].name.Contains(new List<string>(str_Dic.Keys)[0].Replace(typeList[0], string.Empty)))
                     {
                         inputDropdown.value = i;
                     }

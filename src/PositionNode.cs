@@ -200,6 +200,7 @@ public class PositionNode : MonoBehaviour
         positionObj.transform.localPosition = objList[var].transform.localPosition;
         positionObj.transform.localEulerAngles = objList[var].transform.localEulerAngles;
         positionObj.SetActive(true);
+        rotationV3 = positionObj.transform.localPosition;
 
         foreach (var item in positionObj.GetComponentsInChildren<Transform>())
         {
@@ -317,8 +318,8 @@ public class PositionNode : MonoBehaviour
         {
             rotationV3 = Vector3.zero;
             time_Value = 0;
-            easeDropdown.value = 0;
             vectorData = new VectorData();
+            easeDropdown.value = 0;
             positionTypeDropdown.value = 0;
         }
         else
@@ -342,6 +343,7 @@ public class PositionNode : MonoBehaviour
                 easeDropdown.value = 0;
             }
             
+            string uuid = vectorData.rotation_uuid;
             int flag;
             if (int.TryParse(vectorData.rotation_Type, out flag))
             {
@@ -359,7 +361,7 @@ public class PositionNode : MonoBehaviour
             {
                 foreach (Transform item in objList[i].transform)
                 {
-                    if (item.name.Contains(vectorData.rotation_uuid))
+                    if (uuid != null && item.name.Contains(uuid))
                     {
                         positionObjDropdown.value = i;
                     }

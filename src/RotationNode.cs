@@ -361,8 +361,8 @@ public class RotationNode : MonoBehaviour
             rotationV3 = Vector3.zero;
             time_Value = 0;
 
-            easeDropdown.value = 0;
             vectorData = new VectorData();
+            easeDropdown.value = 0;
 
             rotationTypeDropdown.value = 0;
         }
@@ -389,6 +389,7 @@ public class RotationNode : MonoBehaviour
                 easeDropdown.value = 0;
             }
 
+            string uuid = vectorData.rotation_uuid;
             if (int.TryParse(vectorData.rotation_Type, out int out_int))
             {
                 rotationTypeDropdown.value = out_int - 1;
@@ -406,7 +407,7 @@ public class RotationNode : MonoBehaviour
             {
                 foreach (Transform item in objList[i].transform)
                 {
-                    if (vectorData.rotation_uuid != null && item.name.Contains(vectorData.rotation_uuid))
+                    if (uuid != null && item.name.Contains(uuid))
                     {
                         rotationObjDropdown.value = i;
                         OnValueChanged(i);

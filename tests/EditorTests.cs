@@ -67,16 +67,32 @@ namespace Tests
                 Click(P + "CloseButton");
                 Assert.Equal(new object[] { 5.0, 0.0, -2.0, 1.0, "匀减速", null, null }, Values(node.data.vectorData));
 
-                // reopened: the stored values; then toward Lamp, the third object of TopFrameUI.typeDic
-                Get<PositionNode>("PositionNode").Open(box, node.gameObject);
-                Engine.Frame();
+                // a second node opened fresh leaves the first one's ease alone
+                var other = new GameObject("node2", typeof(Node)).GetComponent<Node>();
+                foreach (var n in new[] { other, node })
+                {
+                    Get<PositionNode>("PositionNode").Open(box, n.gameObject);
+                    Engine.Frame();
+                    if (n == other) Click(P + "CloseButton");
+                }
+
+                // reopened: the stored values; then toward Lamp, the third object of TopFrameUI.typeDic, closed without Preview
                 Assert.Equal(new[] { "5", "0", "-2", "1" }, Texts(PT, "X", "Y", "Z").Append(Get<InputField>(P + "TimeInputField").text));
                 Assert.Equal(2, Get<Dropdown>(P + "EaseDropdown").value);
                 Select(P + "PositionTypeDropdown", 1);
                 Assert.Equal(new[] { "Box", "Ball", "Lamp" }, Get<Dropdown>(P + "PositionObjDropdown").options.Select(o => o.text));
                 Select(P + "PositionObjDropdown", 2);
-                Click(P + "PreviewButton");
                 Click(P + "CloseButton");
+                Assert.Equal(new object[] { 4.0, 0.0, 0.0, 1.0, "匀减速", "2", "Lamp-1" }, Values(node.data.vectorData));
+
+                // the by-values node reopens after a target was picked; the toward-Lamp node reopens on Lamp
+                foreach (var n in new[] { other, node })
+                {
+                    Get<PositionNode>("PositionNode").Open(box, n.gameObject);
+                    Engine.Frame();
+                    Click(P + "CloseButton");
+                }
+                Assert.Equal(new object[] { 0.0, 0.0, 0.0, 0.0, "匀速运动", "1", null }, Values(other.data.vectorData));
                 Assert.Equal(new object[] { 4.0, 0.0, 0.0, 1.0, "匀减速", "2", "Lamp-1" }, Values(node.data.vectorData));
             }
         }
@@ -109,10 +125,17 @@ namespace Tests
                 Click(R + "CloseButton");
                 Assert.Equal(new object[] { 0.0, 90.0, 0.0, 1.0, "加速后回弹", "2", "Lamp-1" }, Values(node.data.vectorData));
 
-                Engine.Frame();
-                editor.Init();
-                editor.Open(box, node.gameObject);
-                Engine.Frame();
+                // a second node opened fresh, then the first reopened: its own ease, values and target
+                var other = new GameObject("node2", typeof(Node)).GetComponent<Node>();
+                foreach (var n in new[] { other, node })
+                {
+                    Engine.Frame();
+                    editor.Init();
+                    editor.Open(box, n.gameObject);
+                    Engine.Frame();
+                    if (n == other) Click(R + "CloseButton");
+                }
+                Assert.Equal("Lamp-1", node.data.vectorData.rotation_uuid);
                 Assert.Equal(new[] { "0", "90", "0", "1" }, Texts(R + "Rotation", "X", "Y", "Z").Append(Get<InputField>(R + "TimeInputField").text));
                 Assert.Equal(new[] { 1, 1, 2 }, new[] { "Ease", "RotationType", "RotationObj" }.Select(d => Get<Dropdown>(R + d + "Dropdown").value));
                 Select(R + "RotationTypeDropdown", 0); // back to by axes
@@ -131,7 +154,7 @@ namespace Tests
         }
 
         /// <summary>Loop, delay or comparison on a new node (its text), the typed value and the global picked.</summary>
-        static NodeData Input(string label, string value, int global = -1)
+        static Node Input(string label, string value, int global = -1)
         {
             var node = new GameObject("n", typeof(Node), typeof(Text));
             node.GetComponent<Text>().text = label;
@@ -140,7 +163,7 @@ namespace Tests
             if (global >= 0) Select(E + "InputValuesUI/InputDropdown", global);
             Type(E + "InputValuesUI/ValueInputField", value);
             Click(E + "InputValuesUI/ConfirmButton");
-            return node.GetComponent<Node>().data;
+            return node.GetComponent<Node>();
         }
 
         /// <summary>Arithmetic: each operand a typed value (string) or a global (its index).</summary>
@@ -169,7 +192,7 @@ namespace Tests
                 Assert.Equal(new[] { "变量", "变量0", "变量1" }, Ed.name_Dic.Values);
                 Type(G(1, "NameInputField"), "a");
                 Type(G(2, "NameInputField"), "a");
-                Type(G(0, "ValueInputField"), "5");
+                Type(G(0, "ValueInputField"), ""); // saved and read back empty
                 Assert.Equal(new[] { "变量", "a", "a0" }, Ed.name_Dic.Values);
                 Get<Toggle>(G(0, "Toggle")).isOn = true;
                 Get<Toggle>(G(1, "Toggle")).isOn = true; // unticks the first
@@ -178,11 +201,16 @@ namespace Tests
                 var uuid = Globals().Select(g => g.name).ToArray();
                 Assert.Equal(new[] { "变量", "a0" }, Ed.name_Dic.Values);
 
-                var loop = Input("循环：1次", "3");
-                var delay = Input("定时：1秒", "1.5");
-                var compare = Input("大于：0执行", "7", 1);
-                Assert.Equal(new[] { "循环：3次", "3", "定时：1.5秒", "1.5", "大于：7执行", uuid[1] + "&|u7" },
-                    new[] { loop.nodeName, loop.controlValue, delay.nodeName, delay.controlValue, compare.nodeName, compare.controlValue });
+                var loop = Input("循环：1次", "3").data;
+                var delay = Input("定时：1秒", "1.5").data;
+                var compare = Input("大于：0执行", "7.5", 1);
+                Input("小于：0执行", "1", 0);
+                // reopened after another comparison picked the first global: shows and saves its own
+                Ed.InputValuesOpen(compare.GetComponent<Text>(), compare.gameObject);
+                Engine.Frame();
+                Click(E + "InputValuesUI/ConfirmButton");
+                Assert.Equal(new[] { "循环：3次", "3", "定时：1.5秒", "1.5", "大于：7.5执行", uuid[1] + "&|u7.5" },
+                    new[] { loop.nodeName, loop.controlValue, delay.nodeName, delay.controlValue, compare.data.nodeName, compare.data.controlValue });
                 Assert.Equal(uuid[0] + "&|u变量&|nvalue1&|u9&|n" + uuid[1] + "&|ua0&|n", Calc(node, -11, 0, "9", 1));
                 Assert.Equal("/", Get<Text>(O + "Text2").text);
 
@@ -201,7 +229,7 @@ namespace Tests
 
                 Ed.GlobalDate();
                 Engine.LoadScene("UI");
-                Assert.Equal(new[] { uuid[0] + "变量5", uuid[1] + "a00" }, Ed.name_Dic.Select(p => p.Key.name + p.Value + p.Key.transform.Find("ValueInputField").GetComponent<InputField>().text));
+                Assert.Equal(new[] { uuid[0] + "变量", uuid[1] + "a00" }, Ed.name_Dic.Select(p => p.Key.name + p.Value + p.Key.transform.Find("ValueInputField").GetComponent<InputField>().text));
             }
         }
 
@@ -216,9 +244,9 @@ namespace Tests
                 Type(G(0, "ValueInputField"), "2");
                 Type(G(1, "ValueInputField"), "5");
                 Ed.GlobalDate();
-                loop = Input("循环：1次", "3").controlValue;
+                loop = Input("循环：1次", "3").data.controlValue;
                 calc = Calc(node, -8, 0, 1, "3"); // 变量 = 变量0 + 3
-                compare = Input("等于：0执行", "8", 0).controlValue;
+                compare = Input("等于：0执行", "8", 0).data.controlValue;
                 globals = string.Concat(NeedJson.Instance.GetNoisyPathList("globalDate").Select(s => s + "&|n"));
             }
             using (var g = new Logic(globals))
