@@ -111,7 +111,10 @@ namespace Host
             window.input_B = Add<InputField>(panel, "B_InputField");
             window.input_A = Add<InputField>(panel, "A_InputField");
             foreach (var field in new[] { window.input_R, window.input_G, window.input_B, window.input_A })
+            {
+                field.text = "255"; // a designed dialog starts with numbers in its fields
                 field.onValueChanged.AddListener(s => window.ColorInputChange());
+            }
             window.previewImage = Add<Image>(panel, "PreviewImage");
             Add<Button>(panel, "ConfirmButton").onClick.AddListener(window.Confirm);
             Add<Button>(panel, "CancelButton").onClick.AddListener(window.Cancel);

@@ -13,7 +13,7 @@ public class ARmyqr : MonoBehaviour
         BarcodeWriterPixelData writer = new BarcodeWriterPixelData
         {
             Format = BarcodeFormat.QR_CODE,
-            Options = new QrCodeEncodingOptions { Width = 256, Height = 256, Margin = 1 }
+            Options = new QrCodeEncodingOptions { Width = 256, Height = 256, Margin = 1, CharacterSet = "UTF-8" }
         };
         ZXing.Rendering.PixelData data = writer.Write(url);
         //PixelData 按 BGRA 从上到下，贴图的第 0 行在下

@@ -209,7 +209,7 @@ public class EditProjectUI : MonoBehaviour
         btn_pathorname = _file;
         btn_path = _fileName;
         newProject_NameInputField.text = _fileName;
-        newProject_PathInputField.GetComponent<InputField>().text = _file + "\\";
+        newProject_PathInputField.GetComponent<InputField>().text = _file + "/";
     }
 
     public void GetConfig()

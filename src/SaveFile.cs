@@ -19,9 +19,12 @@ public class SaveFile
         ofn.maxFileTitle = ofn.fileTitle.Length;
         ofn.title = "选择工程位置";
         ofn.flags = 0x00080000 | 0x00000800 | 0x00000008;
-        if (WindowDll.GetSaveFileName(ofn) && OnEvent != null)
+        //调用方每次打开对话框前订阅：只通知这一次，不留下已关闭界面的订阅
+        OnEventHandler handler = OnEvent;
+        OnEvent = null;
+        if (WindowDll.GetSaveFileName(ofn) && handler != null)
         {
-            OnEvent(ofn.file, ofn.fileTitle);
+            handler(ofn.file, ofn.fileTitle);
         }
     }
 }

@@ -173,11 +173,12 @@ namespace Tests
             {
                 var window = Get<ColorWindow>("Canvas/ColorWindow");
                 window.Open(Get<Text>("Canvas/ColorText"));
+                window.input_R.text = "";
                 window.input_A.text = "51";
                 window.input_G.text = "-";
                 window.ColorInputChange();
-                Assert.Equal(new[] { "0", "0", "0", "51" }, new[] { window.input_R.text, window.input_G.text, window.input_B.text, window.input_A.text });
-                Assert.Equal(new Color(0, 0, 0, 0.2f), window.previewImage.color);
+                Assert.Equal(new[] { "0", "0", "255", "51" }, new[] { window.input_R.text, window.input_G.text, window.input_B.text, window.input_A.text });
+                Assert.Equal(new Color(0, 0, 1, 0.2f), window.previewImage.color);
             }
         }
 

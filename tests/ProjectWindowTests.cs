@@ -85,7 +85,7 @@ namespace Tests
                     WindowDll.Choice = ws.Root + "/mine/demo";
                     Click(NewUI + "ChangeButton");
                     Assert.Equal("demo", Field("NameInputField").text);
-                    Assert.Equal(ws.Root + "/mine/demo\\", Field("PathInputField").text);
+                    Assert.Equal(ws.Root + "/mine/demo/", Field("PathInputField").text);
                 }
                 Click(NewUI + "FoundButton");
 
@@ -109,6 +109,9 @@ namespace Tests
         {
             using (var ws = Open(null))
             {
+                Click(W + "SelectProjectUI/ARButton"); // a dialog cancelled, then the window opened again
+                Click(NewUI + "ChangeButton");
+                Workspace.OpenProjectWindow();
                 Sample(ws, "card", "AR");
                 File.WriteAllLines(ws.Assets + "/StreamingAssets/down.txt", new[] { "card.zip True", "other.zip True" });
                 Click(W + "SelectProjectUI/ARButton");
@@ -117,10 +120,11 @@ namespace Tests
                 Assert.Equal(32, item.transform.Find("ContentImage").GetComponent<Image>().sprite.texture.width);
                 Assert.Single(item.transform.parent.Cast<Transform>(), t => t.name == "PrefabObj(Clone)");
                 Click(Samples + "PrefabObj(Clone)");
-                Field("NameInputField").text = "mycard";
+                WindowDll.Choice = ws.Root + "/mine/mycard"; // into a picked folder
+                Click(NewUI + "ChangeButton");
                 Click(NewUI + "FoundButton");
 
-                string dir = ws.Root + "/mycard/";
+                string dir = ws.Root + "/mine/mycard/";
                 Assert.Contains("<node", File.ReadAllText(dir + "mycard.xml"));
                 Assert.Equal("AR", File.ReadAllText(dir + "mycard.txt"));
                 Assert.True(File.Exists(dir + "Texture/card.png") && File.Exists(dir + "mycard.jpg") && Directory.Exists(dir + "Avi"));

@@ -21,14 +21,14 @@ namespace Tests
 
         readonly StringWriter requests = new StringWriter();
 
-        /// <summary>Logs in, makes the AR project "demo" with the Project window, gives it the scene above and opens it.</summary>
-        Workspace Open(WebService web, string account)
+        /// <summary>Logs in, makes the AR project (default "demo") with the Project window, gives it the scene above and opens it.</summary>
+        Workspace Open(WebService web, string account, string name = "demo")
         {
             web.Service.Log = requests;
             Hitinfo.is_Init = false;
             var ws = web.Open("Login");
             WebService.LogIn(account, account + "123");
-            foreach (var command in new[] { "click Canvas/EditProjectUI/SelectProjectUI/ARButton", "type Canvas/EditProjectUI/NewProjectUI/NameInputField demo", "click Canvas/EditProjectUI/NewProjectUI/FoundButton" })
+            foreach (var command in new[] { "click Canvas/EditProjectUI/SelectProjectUI/ARButton", "type Canvas/EditProjectUI/NewProjectUI/NameInputField " + name, "click Canvas/EditProjectUI/NewProjectUI/FoundButton" })
             {
                 Commands.Execute(command);
                 Engine.Frame();
@@ -61,9 +61,9 @@ namespace Tests
         public void Job22_PublishDeletesUploadsPollsShowsTheQrAndCleansUp()
         {
             using (var web = new WebService())
-            using (Open(web, "demo"))
+            using (Open(web, "demo", "展会2026"))
             {
-                string published = web.Data + "/published/10001/demo/";
+                string published = web.Data + "/published/10001/展会2026/";
                 Directory.CreateDirectory(published);
                 File.WriteAllText(published + "old.zip", "an earlier publish");
                 byte[] image = File.ReadAllBytes(Project("Texture/blank.png"));
@@ -79,18 +79,18 @@ namespace Tests
                 using (var zip = new ZipFile(published + "img-1.zip"))
                 {
                     var names = zip.Cast<ZipEntry>().Select(e => e.Name).ToList();
-                    Assert.Contains("demo.xml", names);
+                    Assert.Contains("展会2026.xml", names);
                     Assert.Contains("Texture/blank.png", names);
                     Assert.DoesNotContain(names, n => n.EndsWith(".zip"));
                 }
                 var fields = File.ReadAllLines(published + "publish.txt");
                 Assert.Contains("userId=10001", fields);
-                Assert.Contains("proName=demo", fields);
+                Assert.Contains("proName=展会2026", fields);
                 Assert.Contains("imageName=img-1", fields);
 
                 var qr = Workspace.Find("Canvas/ar2UI");
                 Assert.Equal(Vector3.one, qr.transform.localScale);
-                Assert.Matches("^" + web.Url + "/arvr-web/ar/donelist\\?token=\\w+&userId=10001&proName=demo$", Decode((Texture2D)qr.GetComponent<RawImage>().texture));
+                Assert.Matches("^" + web.Url + "/arvr-web/ar/donelist\\?token=\\w+&userId=10001&proName=展会2026$", Decode((Texture2D)qr.GetComponent<RawImage>().texture));
                 Assert.Equal(1, Requests("/arvr-web/ar/donelist"));
                 Assert.Null(Engine.FindPath(Panel));
                 Assert.False(File.Exists(Project("img-1.zip")));
