@@ -50,8 +50,12 @@ namespace Tests
             {
                 var node = Editor(w);
                 var box = Workspace.Find("ParentObj/Box");
-                Get<PositionNode>("PositionNode").Open(box, node.gameObject);
-                Engine.Frame();
+                void Open(Node n)
+                {
+                    Get<PositionNode>("PositionNode").Open(box, n.gameObject);
+                    Engine.Frame();
+                }
+                Open(node);
                 Assert.Equal(new[] { "1.00", "2.00", "3.00" }, Texts(P + "Initial", "X", "Y", "Z"));
                 Type(PT + "XInputField", "5");
                 Type(PT + "YInputField", "abc"); // not a number: 0
@@ -69,12 +73,9 @@ namespace Tests
 
                 // a second node opened fresh leaves the first one's ease alone
                 var other = new GameObject("node2", typeof(Node)).GetComponent<Node>();
-                foreach (var n in new[] { other, node })
-                {
-                    Get<PositionNode>("PositionNode").Open(box, n.gameObject);
-                    Engine.Frame();
-                    if (n == other) Click(P + "CloseButton");
-                }
+                Open(other);
+                Click(P + "CloseButton");
+                Open(node);
 
                 // reopened: the stored values; then toward Lamp, the third object of TopFrameUI.typeDic, closed without Preview
                 Assert.Equal(new[] { "5", "0", "-2", "1" }, Texts(PT, "X", "Y", "Z").Append(Get<InputField>(P + "TimeInputField").text));
@@ -88,8 +89,7 @@ namespace Tests
                 // the by-values node reopens after a target was picked; the toward-Lamp node reopens on Lamp
                 foreach (var n in new[] { other, node })
                 {
-                    Get<PositionNode>("PositionNode").Open(box, n.gameObject);
-                    Engine.Frame();
+                    Open(n);
                     Click(P + "CloseButton");
                 }
                 Assert.Equal(new object[] { 0.0, 0.0, 0.0, 0.0, "匀速运动", "1", null }, Values(other.data.vectorData));
@@ -105,9 +105,13 @@ namespace Tests
                 var node = Editor(w);
                 var box = Workspace.Find("ParentObj/Box");
                 var editor = Get<RotationNode>("RotationNode");
-                editor.Init(); // the graph node's button lists the scene's objects, then opens the editor
-                editor.Open(box, node.gameObject);
-                Engine.Frame();
+                void Open(Node n)
+                {
+                    editor.Init(); // the graph node's button lists the scene's objects, then opens the editor
+                    editor.Open(box, n.gameObject);
+                    Engine.Frame();
+                }
+                Open(node);
                 Type(R + "RotationYInputField", "90");
                 Type(R + "TimeInputField", "1");
                 Select(R + "EaseDropdown", 1);
@@ -127,14 +131,11 @@ namespace Tests
 
                 // a second node opened fresh, then the first reopened: its own ease, values and target
                 var other = new GameObject("node2", typeof(Node)).GetComponent<Node>();
-                foreach (var n in new[] { other, node })
-                {
-                    Engine.Frame();
-                    editor.Init();
-                    editor.Open(box, n.gameObject);
-                    Engine.Frame();
-                    if (n == other) Click(R + "CloseButton");
-                }
+                Engine.Frame();
+                Open(other);
+                Click(R + "CloseButton");
+                Engine.Frame();
+                Open(node);
                 Assert.Equal("Lamp-1", node.data.vectorData.rotation_uuid);
                 Assert.Equal(new[] { "0", "90", "0", "1" }, Texts(R + "Rotation", "X", "Y", "Z").Append(Get<InputField>(R + "TimeInputField").text));
                 Assert.Equal(new[] { 1, 1, 2 }, new[] { "Ease", "RotationType", "RotationObj" }.Select(d => Get<Dropdown>(R + d + "Dropdown").value));

@@ -70,6 +70,15 @@ namespace Tests
             return ws.Root + "/" + name + "/*" + name + ".xml*" + (kind == "VR") + "*2024-5-6*" + kind;
         }
 
+        /// <summary>The new project NAME in DIR is listed in config.txt and open in the UI scene.</summary>
+        static void Opened(Workspace ws, string dir, string name, string kind)
+        {
+            Assert.Equal(new[] { dir + "*" + name + ".xml*" + (kind == "VR") + "*" + Today + "*" + kind }, ConfigLines(ws).Select(Norm));
+            Assert.Equal("UI", Engine.ActiveScene);
+            Assert.Equal(dir, Norm(inputMessage.mypro_path));
+            Assert.Equal(dir + name + ".xml", Norm(cyderel.xml_to_scene_op.path));
+        }
+
         [Theory]
         [InlineData("ARButton", "AR", false)]
         [InlineData("VRButton", "VR", true)]
@@ -97,10 +106,7 @@ namespace Tests
                 Assert.True(File.Exists(dir + "Data/addData.txt") && File.Exists(dir + "Data/ControlData.txt"));
                 Assert.Equal(File.ReadAllText(ws.Assets + "/Resources/select_window/data.txt"), File.ReadAllText(dir + "data.txt"));
                 Assert.Equal(kind == "AR", File.Exists(dir + "Data/UI.xml"));
-                Assert.Equal(new[] { dir + "*demo.xml*" + (kind == "VR") + "*" + Today + "*" + kind }, ConfigLines(ws).Select(Norm));
-                Assert.Equal("UI", Engine.ActiveScene);
-                Assert.Equal(dir, Norm(inputMessage.mypro_path));
-                Assert.Equal(dir + "demo.xml", Norm(cyderel.xml_to_scene_op.path));
+                Opened(ws, dir, "demo", kind);
             }
         }
 
@@ -128,10 +134,7 @@ namespace Tests
                 Assert.Contains("<node", File.ReadAllText(dir + "mycard.xml"));
                 Assert.Equal("AR", File.ReadAllText(dir + "mycard.txt"));
                 Assert.True(File.Exists(dir + "Texture/card.png") && File.Exists(dir + "mycard.jpg") && Directory.Exists(dir + "Avi"));
-                Assert.Equal(new[] { dir + "*mycard.xml*False*" + Today + "*AR" }, ConfigLines(ws).Select(Norm));
-                Assert.Equal("UI", Engine.ActiveScene);
-                Assert.Equal(dir, Norm(inputMessage.mypro_path));
-                Assert.Equal(dir + "mycard.xml", Norm(cyderel.xml_to_scene_op.path));
+                Opened(ws, dir, "mycard", "AR");
             }
         }
 
