@@ -345,7 +345,7 @@ public class AssetStoreUI : MonoBehaviour
                     var sum = i;
                     var _bytes = imageWWW.bytes;
                     var butObj = assetStorePrefabObjList[sum].transform.Find("DownlondButton").gameObject;
-                    _downTypeDic.Add(butObj, url);
+                    _downTypeDic[butObj] = url;
                     if (GetDownlondType(name))
                     {
                         SetDownlondType(butObj, DownlondType.completed);
@@ -480,7 +480,7 @@ public class AssetStoreUI : MonoBehaviour
         if (string.IsNullOrEmpty(www.error))
         {
             yield return www;
-            if (!Directory.Exists(Application.streamingAssetsPath + "/" + name.Replace(".zip", string.Empty)))
+            if (!GetDownlondType(name))
             {
                 downLoadName = name.Replace(".zip", string.Empty);
                 Directory.CreateDirectory(Application.streamingAssetsPath + "/" + name.Replace(".zip", string.Empty));
@@ -518,6 +518,7 @@ public class AssetStoreUI : MonoBehaviour
                 }
             }
             downloadCompleteImage.GetComponent<DOTweenAnimation>().DOPlayForward();
+            downloadComplete_ConfirmButton.onClick.RemoveAllListeners();
             downloadComplete_ConfirmButton.onClick.AddListener(() =>
             {
                 OnDownLoadConfirm();
@@ -526,6 +527,12 @@ public class AssetStoreUI : MonoBehaviour
         else
         {
             Debug.Log(www.error);
+            if (_downTypeDic.ContainsKey(downTypeDic[url]) && _downTypeDic[downTypeDic[url]] == url)
+            {
+                SetDownlondType(downTypeDic[url], DownlondType.none);
+            }
+            downTypeDic.Remove(url);
+            downloadProgressImage.GetComponent<DOTweenAnimation>().DOPlayBackwards();
         }
     }
 

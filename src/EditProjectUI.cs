@@ -451,7 +451,7 @@ public class EditProjectUI : MonoBehaviour
                     }
                     File.WriteAllText(Application.dataPath + "/Resources/select_window/config.txt", configStr, Encoding.UTF8);
                     obj.SetActive(false);
-                    System.IO.File.Delete(path_Value);
+                    System.IO.Directory.Delete(path_Value, true);
                 });
 
                 obj.transform.FindChild("OpenButton").GetComponent<Button>().onClick.AddListener(() =>

@@ -34,7 +34,7 @@ public class Loading : MonoBehaviour
 
     public void SetProgress(float _progressFloat)
     {
-        if (parentGO.activeSelf)
+        if (!parentGO.activeSelf)
         {
             parentGO.SetActive(true);
             loginText.gameObject.SetActive(true);
@@ -47,8 +47,7 @@ public class Loading : MonoBehaviour
     {
         parentGO.SetActive(true);
         loginText.gameObject.SetActive(true);
-        StopCoroutine(LoadingDGIE(ima1.gameObject));
-        StopCoroutine(LoadingDGIE(ima2.gameObject));
+        StopAllCoroutines();
         StartCoroutine(LoadingDGIE(ima1.gameObject));
         StartCoroutine(LoadingDGIE(ima2.gameObject));
 
@@ -67,8 +66,7 @@ public class Loading : MonoBehaviour
     public void SetLoadProjectScene()
     {
         parentGO.SetActive(true);
-        StopCoroutine(LoadingDGIE(ima1.gameObject));
-        StopCoroutine(LoadingDGIE(ima2.gameObject));
+        StopAllCoroutines();
         StartCoroutine(LoadingDGIE(ima1.gameObject));
         StartCoroutine(LoadingDGIE(ima2.gameObject));
         StartCoroutine(LoadProjectScene());

@@ -6,6 +6,8 @@ using DG.Tweening;
 using LitJson;
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 
 using UnityEngine.SceneManagement;
 
@@ -35,6 +37,9 @@ public class LoginAccountUI : MonoBehaviour
     string url;
 
     bool is_OpenUrl = false;
+
+    //正在轮询的二维码登录
+    Coroutine weixingIE;
     #endregion
 
     #region LoginIDentityUI
@@ -90,7 +95,7 @@ public class LoginAccountUI : MonoBehaviour
         contentText = hintObj.transform.Find("ContentText").GetComponent<Text>();
         confirmButton = hintObj.transform.Find("ConfirmButton").GetComponent<Button>();
 
-        StartCoroutine(GetWeixing());
+        weixingIE = StartCoroutine(GetWeixing());
     }
 
     void InitGlobalToken()
@@ -110,7 +115,8 @@ public class LoginAccountUI : MonoBehaviour
         if (is_Bo)
         {
             codeRawImage.texture = null;
-            StartCoroutine(GetWeixing());
+            StopCoroutine(weixingIE);
+            weixingIE = StartCoroutine(GetWeixing());
         }
 
         loginAccountObj.SetActive(true);
@@ -204,7 +210,14 @@ public class LoginAccountUI : MonoBehaviour
         if (PlayerPrefs.HasKey("username") && PlayerPrefs.HasKey("password"))
         {
             accountInputField.text = PlayerPrefs.GetString("username");
-            passwordInputField.text = PlayerPrefs.GetString("password");
+            try
+            {
+                passwordInputField.text = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(PlayerPrefs.GetString("password")), null, DataProtectionScope.CurrentUser));
+            }
+            catch
+            {
+                passwordInputField.text = string.Empty;
+            }
         }
         else if (!PlayerPrefs.HasKey("username"))
         {
@@ -290,17 +303,17 @@ public class LoginAccountUI : MonoBehaviour
                     else
                     {
                         PlayerPrefs.SetString("username", accountInputField.text);
-                        PlayerPrefs.SetString("password", passwordInputField.text);
+                        PlayerPrefs.SetString("password", Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(passwordInputField.text), null, DataProtectionScope.CurrentUser)));
                     }
 
                     var data = json["data"];
-                    if( data["nickName"] != null)
+                    if( data.ContainsKey("nickName") && data["nickName"] != null)
                     {
                         nickName = data["nickName"].ToString();
-                    }else if (data["phone"] != null)
+                    }else if (data.ContainsKey("phone") && data["phone"] != null)
                     {
                         nickName = data["phone"].ToString();
-                    }else if( data["eMail"]!= null)
+                    }else if( data.ContainsKey("eMail") && data["eMail"]!= null)
                     {
                         nickName = data["eMail"].ToString();
                     }
@@ -373,6 +386,10 @@ public class LoginAccountUI : MonoBehaviour
             Debug.Log(src);
             str_s = src.Split('/');
             Debug.Log(str_id[str_id.Length - 1]);
+        }
+        else
+        {
+            yield break;
         }
         //获取二维码
         WWW www1 = new WWW("https://open.weixin.qq.com/" + src);

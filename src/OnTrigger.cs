@@ -18,6 +18,8 @@ public class OnTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
 
     public GameObject go;
 
+    private bool isEnter;
+
     private void Awake()
     {
         this.ima = this.transform.Find("BackImage").GetComponent<Image>();
@@ -38,7 +40,7 @@ public class OnTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
         {
             this.ima.transform.Find("BackImage1").gameObject.SetActive(true);
 }
-else
+else if (!this.isEnter)
 {
             this.ima.transform.Find("BackImage1").gameObject.SetActive(false);
 }
@@ -46,6 +48,7 @@ else
 
     public void OnPointerEnter(PointerEventData eventData)
     {
+        this.isEnter = true;
         this.ima.sprite = this.spr2;
         this.ima.transform.Find("BackImage1").gameObject.SetActive(true);
         if (this.text != null)
@@ -57,6 +60,7 @@ else
 
     public void OnPointerExit(PointerEventData eventData)
     {
+        this.isEnter = false;
         this.ima.sprite = this.spr1;
         if (this.go == null)
         {
@@ -67,5 +71,10 @@ else
             this.text.color = new Color(0.8784314f, 0.8784314f, 0.8784314f);
         }
         this.ima.SetNativeSize();
+    }
+
+    private void OnDestroy()
+    {
+        onTriggerList.Remove(this);
     }
 }

@@ -33,6 +33,10 @@ public class OutLog : MonoBehaviour
         Debug.Log("工程：" + EditProjectUI.btn_pathorname);
         isBo = false;
     }
+    void OnDestroy()
+    {
+        Application.logMessageReceived -= HandleLog;
+    }
     void Update()
     {
         if (mWriteTxt.Count > 0)

@@ -7,7 +7,7 @@ public class Test_mp3 : MonoBehaviour
     void Start()
     {
         // The third argument starts playback as soon as the file opens.
-        go.OpenVideoFromFile(RenderHeads.Media.AVProVideo.MediaPlayer.FileLocation.AbsolutePathOrURL, "http://media.example/audio/product/mp3/sample.mp3?e=0&amp;token=YOUR_ACCESS_TOKEN", true);
+        go.OpenVideoFromFile(RenderHeads.Media.AVProVideo.MediaPlayer.FileLocation.AbsolutePathOrURL, "http://media.example/audio/product/mp3/sample.mp3?e=0&token=YOUR_ACCESS_TOKEN", true);
     }
     public void onPlay()
     {

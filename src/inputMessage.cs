@@ -50,7 +50,7 @@ public class inputMessage
                 {
                     continue;
                 }
-                filenamelist.Add(new re_name(fi.Name, fi.FullName));
+                filenamelist.Add(new re_name(fi.FullName, fi.Name));
                 Debug.Log(@"Selected file with full path: {2}"+ filenamelist.Count);
             }
         }
@@ -286,13 +286,12 @@ public class inputMessage
                 }
                 for (int i = 0; i < filStrings.Length; i++)
                 {
-                    // IndexOf > 0 needs at least one character, such as indentation, before the
-                    // keyword. A keyword at column 0 returns 0 and is not taken.
-                    if (filStrings[i].IndexOf("map_Ka ") > 0 || filStrings[i].IndexOf("map_Kd ") > 0)
+                    // The keyword may start the line or follow indentation.
+                    if (filStrings[i].IndexOf("map_Ka ") >= 0 || filStrings[i].IndexOf("map_Kd ") >= 0)
                     {
-                        // Keeps the text after the last backslash, e.g. "\tmap_Kd C:\tex\wood.jpg"
-                        // gives "wood.jpg".
-                        string[] tempstr = filStrings[i].Split('\\');
+                        // Keeps the file name after the keyword and the last folder separator, e.g.
+                        // "\tmap_Kd C:\tex\wood.jpg\r" and "map_Kd wood.jpg" give "wood.jpg".
+                        string[] tempstr = filStrings[i].Substring(filStrings[i].IndexOf("map_") + 7).Trim().Split('\\', '/');
                         string tempFir;
                         if (tempstr.Length > 0)
                         {

@@ -127,7 +127,11 @@ namespace Tests
                 {
                     Click(W + "EditUI/AssetStoreButton");
                     Assert.Equal("[1] 2 3 4 5 6 … 10", Pages());
+                    string log = string.Empty;
+                    Application.logMessageReceived += (text, stack, type) => log += type;
+                    Commands.Execute("click " + Grid + "/PageButton4");
                     Click(Grid + "/PageButton5");
+                    Assert.DoesNotContain("Exception", log);
                     Assert.Equal("1 … 4 [5] 6 7 8 … 10", Pages());
                     Assert.Equal("sample061", Label(Items()[0], "NameText"));
                     Click(Grid + "/PageButton2");
@@ -173,13 +177,28 @@ namespace Tests
 
                     string log = string.Empty;
                     Application.logMessageReceived += (text, stack, type) => log += text + "\n";
-                    buttons[1].onClick.RemoveAllListeners();
-                    Workspace.Find(Store).GetComponent<AssetStoreUI>().OnClickDownlond(buttons[1].gameObject, server.Url + "/files/samples/sample002.zip", badName, new byte[] { 1 });
-                    buttons[1].onClick.Invoke();
+                    buttons[0].onClick.RemoveAllListeners();
+                    Workspace.Find(Store).GetComponent<AssetStoreUI>().OnClickDownlond(buttons[0].gameObject, server.Url + "/files/samples/evil.zip", badName, new byte[] { 1 });
+                    buttons[0].onClick.Invoke();
                     Engine.Run(3);
                     Assert.Contains("Invalid file name: " + badName, log);
                     Assert.False(Directory.Exists(ws.Assets + "/evil") || File.Exists(ws.Assets + "/evil.zip"));
                     Assert.Equal(new[] { "sample001.zip True" }, File.ReadAllLines(sa + "down.txt"));
+
+                    string zip2 = server.Data + "/samples/sample002.zip";
+                    File.Move(zip2, zip2 + ".x");
+                    buttons[1].onClick.Invoke();
+                    Engine.Run(3);
+                    Assert.Equal("下载", Label(buttons[1].transform, "DownlondText"));
+                    Assert.True(buttons[1].interactable);
+                    Assert.Equal(Vector3.zero, Workspace.Find(Store + "DownloadProgressImage").transform.localScale);
+                    File.Move(zip2 + ".x", zip2);
+                    Click(W + "EditUI/NewProjectButton");
+                    Click(W + "EditUI/AssetStoreButton");
+                    Assert.Equal("下载", Label(buttons[1].transform, "DownlondText"));
+                    buttons[1].onClick.Invoke();
+                    Engine.Run(3);
+                    Assert.True(File.Exists(sa + "sample002/sample002.zip"));
                 }
             }
         }

@@ -38,8 +38,10 @@ namespace Tests
                 string src = ws.Root + "/from/";
                 Directory.CreateDirectory(src + "map/Materials");
                 File.WriteAllText(src + "car.obj", "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
-                File.WriteAllText(src + "car.mtl", "newmtl body\n\tKd 1 0 0\n\tmap_Kd C:\\tex\\wood.jpg\n");
+                File.WriteAllText(src + "car.mtl", "newmtl body\r\n\tKd 1 0 0\r\n\tmap_Kd C:\\tex\\wood.jpg\r\nmap_Ka C:\\tex\\metal.png\r\n\tmap_Kd rock.png\r\n");
                 File.WriteAllBytes(src + "wood.jpg", new byte[] { 1, 2, 3 });
+                File.WriteAllText(src + "metal.png", "m");
+                File.WriteAllText(src + "rock.png", "r");
                 File.WriteAllBytes(src + "stone.png", new byte[] { 4 });
                 File.WriteAllText(src + "Name.txt", "车");
                 File.WriteAllText(src + "map/bump.png", "b");
@@ -52,7 +54,7 @@ namespace Tests
                 Assert.Equal(File.ReadAllText(src + "car.mtl"), File.ReadAllText(model + "car.mtl"));
                 Assert.Equal("车", File.ReadAllText(model + "Name.txt"));
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(model + "map/wood.jpg"));
-                Assert.True(File.Exists(model + "map/bump.png"));
+                Assert.True(File.Exists(model + "map/bump.png") && File.Exists(model + "map/metal.png") && File.Exists(model + "map/rock.png"));
                 Assert.False(File.Exists(model + "map/stone.png"));
                 Assert.False(Directory.Exists(model + "map/Materials"));
                 Assert.False(File.Exists(project + "Texture/wood.jpg") || File.Exists(project + "Texture/stone.png"));
@@ -104,7 +106,7 @@ namespace Tests
                 inputMessage.re_filename();
 
                 Assert.Contains("<name>demo_user</name>", File.ReadAllText(ws.Root + "/p/demo.xml"));
-                var names = inputMessage.filenamelist.ConvertAll(f => f.re_filepath);
+                var names = inputMessage.filenamelist.ConvertAll(f => f.re_filename);
                 names.Sort(string.CompareOrdinal);
                 Assert.Equal(new[] { "Texture", "demo.xml" }, names);
             }

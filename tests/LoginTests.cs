@@ -1,3 +1,6 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,12 +19,21 @@ namespace Tests
         [Fact]
         public void AccountAndPasswordOpenTheProjectSceneWithTheNickName()
         {
-            using (var server = new WebService("demo demo123 10001 演示用户"))
+            using (var server = new WebService("demo demo123 10001 演示用户", "guest pw 10003"))
             using (server.Open("Login"))
             {
+                var loading = Workspace.Find("Canvas/Loading");
+                loading.SetActive(false);
+                loading.GetComponent<Loading>().SetProgress(0.5f);
+                Assert.True(loading.activeSelf);
                 WebService.LogIn("demo", "demo123");
                 Assert.Equal("演示用户", Text(NameText));
                 Assert.Equal("10001", LoginAccountUI.userId);
+
+                Engine.LoadScene("Login");
+                Engine.Frame();
+                WebService.LogIn("guest", "pw");
+                Assert.Equal("游客", Text(NameText));
             }
         }
 
@@ -43,6 +55,10 @@ namespace Tests
                 Engine.Run(4);
                 var qr = Workspace.Find("Canvas/LoginAccountUI/LoginWeChat/CodeRawImage").GetComponent<RawImage>().texture;
                 Assert.Equal(200, qr.width);
+                var log = new StringWriter();
+                server.Service.Log = TextWriter.Synchronized(log);
+                Engine.Run(1);
+                Assert.Single(Regex.Matches(log.ToString(), @"qrconnect\?uuid=(\w+)").Cast<Match>().Select(m => m.Groups[1].Value).Distinct());
                 Assert.Null(GameObject.Find("Canvas/EditProjectUI"));
 
                 Assert.StartsWith("scan confirmed", server.Get("/connect/confirm?user=wx"));
@@ -96,6 +112,7 @@ namespace Tests
                     Commands.Execute("toggle " + Account + "RemembToggle " + (remember ? "on" : "off"));
                     WebService.LogIn("demo", "demo123");
                     Assert.Equal("演示用户", Text(NameText));
+                    Assert.NotEqual("demo123", PlayerPrefs.GetString("password"));
 
                     Program.Start(ws.Assets, "Login");
                     Engine.LoadScene("Login");

@@ -15,7 +15,7 @@ public class createprj_op :MonoBehaviour {
 					lock (lockHelper)
 					{
 						if (instance == null)
-							instance = new createprj_op();
+							instance = new GameObject("createprj_op").AddComponent<createprj_op>();
 					}
 				}
 				return instance;

@@ -22,7 +22,7 @@ namespace cyderel
                     {
                         if (instance == null)
                         {
-                            instance = new yijian_op();
+                            instance = new GameObject("yijian_op").AddComponent<yijian_op>();
                         }
                     }
                 }

@@ -141,11 +141,11 @@ namespace Server
         }
 
         #region web service
-        /// <summary>users.txt: user password userId nickName (the nick name may hold spaces).</summary>
+        /// <summary>users.txt: user password userId nickName (the nick name may hold spaces, or be left out).</summary>
         List<string[]> Users() =>
             System.IO.File.Exists(data + "/users.txt")
                 ? System.IO.File.ReadAllLines(data + "/users.txt").Select(l => l.Trim()).Where(l => l != string.Empty && !l.StartsWith("#"))
-                    .Select(l => l.Split(new[] { ' ', '\t' }, 4, StringSplitOptions.RemoveEmptyEntries)).Where(u => u.Length == 4).ToList()
+                    .Select(l => l.Split(new[] { ' ', '\t' }, 4, StringSplitOptions.RemoveEmptyEntries)).Where(u => u.Length >= 3).ToList()
                 : new List<string[]>();
 
         Reply Authorize(string username, string password)
@@ -154,7 +154,7 @@ namespace Server
             if (password == string.Empty) return Failure("10004", "empty password");
             var user = Users().FirstOrDefault(u => u[0] == username && u[1] == password);
             if (user == null) return Failure("10001", "wrong user or password");
-            return Json(new { code = "00000", success = true, data = new { userId = user[2], nickName = user[3] } });
+            return Json(new { code = "00000", success = true, data = user.Length > 3 ? (object)new { userId = user[2], nickName = user[3] } : new { userId = user[2] } });
         }
 
         Reply Goods(int showCount, int currentPage)
@@ -257,7 +257,7 @@ namespace Server
             var s = sessions.FirstOrDefault(x => x.State == state);
             var account = Users().FirstOrDefault(u => s != null && u[0] == s.User);
             if (s?.Code == null || s.Code != code || account == null) return Failure("10001", "not confirmed");
-            return Json(new { code = "00000", success = true, data = new { userId = account[0], password = account[1], nickName = account[3] } });
+            return Json(new { code = "00000", success = true, data = new { userId = account[0], password = account[1], nickName = account.ElementAtOrDefault(3) } });
         }
 
         Reply WaitVerify(string state)

@@ -186,6 +186,7 @@ namespace UnityEngine
         {
             if (c.destroyed) return;
             if (c is MonoBehaviour mb) StopCoroutines(mb, x => true);
+            if (c.awoken) Call(c, "OnDestroy");
             c.destroyed = true;
             all.Remove(c);
             if (!(c is Transform)) c.gameObject.components.Remove(c);
