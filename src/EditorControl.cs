@@ -272,7 +272,11 @@ public class EditorControl : MonoBehaviour
         value1Dropdown.AddOptions(str_List);
         value2Dropdown.AddOptions(str_List);
         inputDropdown.AddOptions(str_List);
-
+        //删除后不超出选项
+        resultDropdown.value = System.Math.Min(resultDropdown.value, str_List.Count - 1);
+        value1Dropdown.value = System.Math.Min(value1Dropdown.value, str_List.Count - 1);
+        value2Dropdown.value = System.Math.Min(value2Dropdown.value, str_List.Count - 1);
+        inputDropdown.value = System.Math.Min(inputDropdown.value, str_List.Count - 1);
     }
     //初始化
     void Init ()
@@ -375,7 +379,7 @@ public class EditorControl : MonoBehaviour
                 List<GameObject> name_List = new List<GameObject>(name_Dic.Keys);
                 _text.text = text1.text + "：" + valueInputField.text + text2.text;
                 g_com.GetComponent<Node>().data.nodeName = _text.text;
-                g_com.GetComponent<Node>().data.controlValue = name_List[inputDropdown.value].name + "&|u" + valueInputField.text;
+                g_com.GetComponent<Node>().data.controlValue = (name_List.Count > 0 ? name_List[inputDropdown.value].name : string.Empty) + "&|u" + valueInputField.text;
             }
             else if (valueInputField.gameObject.activeSelf)
             {
@@ -528,14 +532,14 @@ public class EditorControl : MonoBehaviour
         parentGO.GetComponent<DOTweenAnimation>().DOPlayForward();
         
         confirmButton.onClick.AddListener(delegate () {
-
+            str_Con = string.Empty;
             List<GameObject> Volist = new List<GameObject>(name_Dic.Keys);
             if (resultInputField.gameObject.activeSelf)
             {
                 str_Con += "result" + "&|u" + resultInputField.text + "&|n";
             }else if (resultDropdown.gameObject.activeSelf)
             {
-                str_Con += Volist[resultDropdown.value].name  + "&|u" + resultDropdown.captionText.text + "&|n";
+                str_Con += (Volist.Count > 0 ? Volist[resultDropdown.value].name : string.Empty) + "&|u" + resultDropdown.captionText.text + "&|n";
             }
 
 
@@ -545,7 +549,7 @@ public class EditorControl : MonoBehaviour
             }
             else if (value1Dropdown.gameObject.activeSelf)
             {
-                str_Con += Volist[value1Dropdown.value].name  + "&|u" + value1Dropdown.captionText.text + "&|n";
+                str_Con += (Volist.Count > 0 ? Volist[value1Dropdown.value].name : string.Empty) + "&|u" + value1Dropdown.captionText.text + "&|n";
             }
 
 
@@ -554,7 +558,7 @@ public class EditorControl : MonoBehaviour
                 str_Con += "value2" + "&|u" + value2InputField.text + "&|n";
             }else if (value2Dropdown.gameObject.activeSelf)
             {
-                str_Con += Volist[value2Dropdown.value].name  + "&|u" + value2Dropdown.captionText.text + "&|n";
+                str_Con += (Volist.Count > 0 ? Volist[value2Dropdown.value].name : string.Empty) + "&|u" + value2Dropdown.captionText.text + "&|n";
             }
             g_nodeData.controlValue = str_Con;
             g_com.GetComponent<Node>().data = g_nodeData;
@@ -650,7 +654,7 @@ public class EditorControl : MonoBehaviour
             }
         });
         downButton.onClick.AddListener(delegate () {
-            if(currentGO.transform.GetSiblingIndex() < orderValuesContent.transform.childCount)
+            if(currentGO != null && currentGO.transform.GetSiblingIndex() < orderValuesContent.transform.childCount)
             {
                  
                 currentGO.transform.SetSiblingIndex(currentGO.transform.GetSiblingIndex()+1);
@@ -665,7 +669,7 @@ public class EditorControl : MonoBehaviour
         string str_Con = string.Empty;
 
         confirmButton.onClick.AddListener(delegate () {
-           
+            str_Con = string.Empty;
             foreach (Transform item in orderValuesContent.transform)
             {
                 if (obj_Dic.ContainsKey(item.gameObject))

@@ -134,11 +134,11 @@ public class PositionNode : MonoBehaviour
             if (null != positionObj && positionObj.activeSelf)
             {
                 rotationV3 = positionObj.transform.localPosition;
-                obj2.transform.DOMove(rotationV3, time_Value).SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(type), easeDropdown.value)));
+                obj2.transform.DOLocalMove(rotationV3, time_Value).SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(type), easeDropdown.value)));
             }
             else
             {
-                obj2.transform.DOMove(rotationV3, time_Value).SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(type), easeDropdown.value)));
+                obj2.transform.DOLocalMove(rotationV3, time_Value).SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(type), easeDropdown.value)));
             }
         });
         positionTypeDropdown.onValueChanged.AddListener((var) =>
@@ -148,7 +148,7 @@ public class PositionNode : MonoBehaviour
                 if (var == 0)
                 {
                     positionObjDropdown.gameObject.SetActive(false);
-                    positionObj.SetActive(false);
+                    if (positionObj != null) positionObj.SetActive(false);
                     vectorData.rotation_Type = "1";
                     positionXInputField.text = "0";
                     positionYInputField.text = "0";
@@ -165,9 +165,9 @@ public class PositionNode : MonoBehaviour
                         OnValueChanged(0);
                     }
                     positionObj.SetActive(true);
-                    positionXInputField.text = positionObj.transform.position.x.ToString();
-                    positionYInputField.text = positionObj.transform.position.y.ToString();
-                    positionZInputField.text = positionObj.transform.position.z.ToString();
+                    positionXInputField.text = positionObj.transform.localPosition.x.ToString();
+                    positionYInputField.text = positionObj.transform.localPosition.y.ToString();
+                    positionZInputField.text = positionObj.transform.localPosition.z.ToString();
                     positionXInputField.interactable = false;
                     positionYInputField.interactable = false;
                     positionZInputField.interactable = false;
@@ -215,9 +215,9 @@ public class PositionNode : MonoBehaviour
             }
         }
 
-        positionXInputField.text = positionObj.transform.position.x.ToString();
-        positionYInputField.text = positionObj.transform.position.y.ToString();
-        positionZInputField.text = positionObj.transform.position.z.ToString();
+        positionXInputField.text = positionObj.transform.localPosition.x.ToString();
+        positionYInputField.text = positionObj.transform.localPosition.y.ToString();
+        positionZInputField.text = positionObj.transform.localPosition.z.ToString();
         positionXInputField.interactable = false;
         positionYInputField.interactable = false;
         positionZInputField.interactable = false;

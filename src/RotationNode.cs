@@ -135,8 +135,7 @@ public class RotationNode : MonoBehaviour
             if (null != rotationObj && rotationObj.activeSelf)
             {
                 newRotationObj.transform.localRotation = rotationObj.transform.localRotation;
-                Vector3 _v = new Vector3(rotationV3.x - rotationObj.transform.localRotation.x, rotationV3.y - rotationObj.transform.localRotation.y,
-                    rotationV3.z - rotationObj.transform.localRotation.z);
+                Vector3 _v = rotationV3;
                 Debug.Log("Vector3 =" + _v);
                 newRotationObj.transform.DORotate(_v, time_Value, RotateMode.LocalAxisAdd)
                     .SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(PositionNode.type), easeDropdown.value)));
@@ -144,7 +143,7 @@ public class RotationNode : MonoBehaviour
             else
             {
                 obj2.transform.localEulerAngles = obj1.transform.localEulerAngles;
-                obj2.transform.DORotate(rotationV3, time_Value, RotateMode.FastBeyond360)
+                obj2.transform.DORotate(rotationV3, time_Value, RotateMode.LocalAxisAdd)
                     .SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(PositionNode.type), easeDropdown.value)));
             }
         });
@@ -156,7 +155,7 @@ public class RotationNode : MonoBehaviour
                 if (var == 0)
                 {
                     rotationObjDropdown.gameObject.SetActive(false);
-                    rotationObj.SetActive(false);
+                    if (rotationObj != null) rotationObj.SetActive(false);
                     obj1.SetActive(false);
                     obj2.transform.position = obj1.transform.position;
                     obj2.transform.rotation = obj1.transform.rotation;
@@ -428,6 +427,7 @@ public class RotationNode : MonoBehaviour
         vectorData.vector_z_Value = rotationV3.z;
         vectorData.time_Value = time_Value;
         vectorData.ease_Value = easeDropdown.captionText.text;
+        vectorData.rotation_Type = (rotationTypeDropdown.value + 1).ToString();
 
         GameObject.Find("ForwardCamera").transform.Find("Camera_node").gameObject.SetActive(true);
         this.gameObject.SetActive(true);

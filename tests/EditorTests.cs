@@ -13,12 +13,12 @@ namespace Tests
         static string N(string name, string tag, string p) =>
             $"<node name=\"{name}\" tag=\"{tag}\" layer=\"0\" active=\"True\" class0=\"UnityEngine.Transform\" p=\"{p}\" r=\"(0,0,0)\" s=\"(1,1,1)\">{(name.Contains("uuid") ? "" : N("uuid:" + name + "-1", "Untagged", "(0,0,0)"))}</node>";
 
-        /// <summary>The UI scene on a project with Box (1,2,3), Ball and Lamp (4,0,0); returns a graph node.</summary>
-        static Node Editor(Workspace w)
+        /// <summary>The UI scene on a project with Box (1,2,3), Ball and Lamp (4,0,0), or the given nodes; returns a graph node.</summary>
+        static Node Editor(Workspace w, string nodes = null)
         {
             string dir = w.Root + "/demo/";
             foreach (var d in new[] { "Texture", "Data" }) Directory.CreateDirectory(dir + d);
-            File.WriteAllText(dir + "demo.xml", "<root>" + N("Box", "Model", "(1,2,3)") + N("Ball", "Model", "(0,5,0)") + N("Lamp", "Light", "(4,0,0)") + "</root>");
+            File.WriteAllText(dir + "demo.xml", "<root>" + (nodes ?? N("Box", "Model", "(1,2,3)") + N("Ball", "Model", "(0,5,0)") + N("Lamp", "Light", "(4,0,0)")) + "</root>");
             EditProjectUI.btn_path = dir;
             cyderel.xml_to_scene_op.path = dir + "demo.xml";
             Hitinfo.is_Init = false;
@@ -65,9 +65,9 @@ namespace Tests
                 Click(P + "PreviewButton");
                 var copy = Workspace.Find("NodeParentObj").transform.GetChild(1);
                 Engine.Run(0.5f);
-                Assert.InRange(copy.position.x, 0.2f, 0.8f); // 匀减速 (InQuad) from (-1,2,-3): a quarter of the way
+                Assert.InRange(copy.localPosition.x, 1.8f, 2.2f); // 匀减速 (InQuad) from (1,2,3): a quarter of the way
                 Engine.Run(0.6f);
-                Near(new Vector3(5, 0, -2), copy.position);
+                Near(new Vector3(5, 0, -2), copy.localPosition);
                 Click(P + "CloseButton");
                 Assert.Equal(new object[] { 5.0, 0.0, -2.0, 1.0, "匀减速", null, null }, Values(node.data.vectorData));
 
@@ -83,6 +83,10 @@ namespace Tests
                 Select(P + "PositionTypeDropdown", 1);
                 Assert.Equal(new[] { "Box", "Ball", "Lamp" }, Get<Dropdown>(P + "PositionObjDropdown").options.Select(o => o.text));
                 Select(P + "PositionObjDropdown", 2);
+                Assert.Equal(new[] { "4", "0", "0" }, Texts(PT, "X", "Y", "Z"));
+                Click(P + "PreviewButton");
+                Engine.Run(1.1f);
+                Near(new Vector3(4, 0, 0), Workspace.Find("NodeParentObj").transform.GetChild(1).localPosition);
                 Click(P + "CloseButton");
                 Assert.Equal(new object[] { 4.0, 0.0, 0.0, 1.0, "匀减速", "2", "Lamp-1" }, Values(node.data.vectorData));
 
@@ -94,6 +98,16 @@ namespace Tests
                 }
                 Assert.Equal(new object[] { 0.0, 0.0, 0.0, 0.0, "匀速运动", "1", null }, Values(other.data.vectorData));
                 Assert.Equal(new object[] { 4.0, 0.0, 0.0, 1.0, "匀减速", "2", "Lamp-1" }, Values(node.data.vectorData));
+            }
+            // no objects to move toward: back to by values is recorded
+            using (var w = new Workspace())
+            {
+                var node = Editor(w, "");
+                Get<PositionNode>("PositionNode").Open(new GameObject("x"), node.gameObject);
+                Select(P + "PositionTypeDropdown", 1);
+                Select(P + "PositionTypeDropdown", 0);
+                Click(P + "CloseButton");
+                Assert.Equal("1", node.data.vectorData.rotation_Type);
             }
         }
 
@@ -111,6 +125,8 @@ namespace Tests
                     editor.Open(box, n.gameObject);
                     Engine.Frame();
                 }
+                box.transform.localEulerAngles = new Vector3(0, 30, 0);
+                Workspace.Find("ParentObj/Lamp").transform.localEulerAngles = new Vector3(0, 90, 0);
                 Open(node);
                 Type(R + "RotationYInputField", "90");
                 Type(R + "TimeInputField", "1");
@@ -118,9 +134,9 @@ namespace Tests
                 Click(R + "PreviewButton");
                 var preview = Workspace.Find("NodeParentObj").transform;
                 Engine.Run(1.1f);
-                Assert.Equal(90f, preview.GetChild(1).eulerAngles.y, 2);
+                Assert.Equal(120f, preview.GetChild(1).localEulerAngles.y, 2); // added to Box's 30°
 
-                // around Lamp (4,0,0): the copy of Box (1,2,3) orbits it by 90° about y (the preview root is turned 180°)
+                // around Lamp (4,0,0), turned 90°: the copy of Box (1,2,3) orbits it by 90° about y (the preview root is turned 180°)
                 Select(R + "RotationTypeDropdown", 1);
                 Select(R + "RotationObjDropdown", 2);
                 Click(R + "PreviewButton");
@@ -142,6 +158,9 @@ namespace Tests
                 Select(R + "RotationTypeDropdown", 0); // back to by axes
                 Click(R + "CloseButton");
                 Assert.Equal("1", node.data.vectorData.rotation_Type);
+                Open(other = new GameObject("node3", typeof(Node)).GetComponent<Node>()); // fresh, by axes already shown
+                Click(R + "CloseButton");
+                Assert.Equal("1", other.data.vectorData.rotation_Type);
             }
         }
 
@@ -189,8 +208,13 @@ namespace Tests
             using (var w = new Workspace())
             {
                 var node = Editor(w);
+                // no globals yet: saved without one
+                Assert.Equal("&|u7.5", Input("大于：0执行", "7.5").data.controlValue);
+                Assert.Equal("&|u空&|nvalue1&|u1&|nvalue2&|u2&|n", Calc(node, -8, 0, "1", "2"));
                 AddGlobals(3);
                 Assert.Equal(new[] { "变量", "变量0", "变量1" }, Ed.name_Dic.Values);
+                Select(O + "OptionDropdown1", 1);
+                Select(O + "Result/ResultDropdown", 2); // the last one, then one is deleted
                 Type(G(1, "NameInputField"), "a");
                 Type(G(2, "NameInputField"), "a");
                 Type(G(0, "ValueInputField"), ""); // saved and read back empty
@@ -200,6 +224,7 @@ namespace Tests
                 Click(E + "GlobalUI/ButtonImage/DeleteButton");
                 Engine.Frame();
                 var uuid = Globals().Select(g => g.name).ToArray();
+                Assert.Equal(1, Get<Dropdown>(O + "Result/ResultDropdown").value);
                 Assert.Equal(new[] { "变量", "a0" }, Ed.name_Dic.Values);
 
                 var loop = Input("循环：1次", "3").data;
@@ -212,7 +237,10 @@ namespace Tests
                 Click(E + "InputValuesUI/ConfirmButton");
                 Assert.Equal(new[] { "循环：3次", "3", "定时：1.5秒", "1.5", "大于：7.5执行", uuid[1] + "&|u7.5" },
                     new[] { loop.nodeName, loop.controlValue, delay.nodeName, delay.controlValue, compare.data.nodeName, compare.data.controlValue });
-                Assert.Equal(uuid[0] + "&|u变量&|nvalue1&|u9&|n" + uuid[1] + "&|ua0&|n", Calc(node, -11, 0, "9", 1));
+                string calc = uuid[0] + "&|u变量&|nvalue1&|u9&|n" + uuid[1] + "&|ua0&|n";
+                Assert.Equal(calc, Calc(node, -11, 0, "9", 1));
+                Click(O + "ConfirmButton"); // again while the panel closes
+                Assert.Equal(calc, node.data.controlValue);
                 Assert.Equal("/", Get<Text>(O + "Text2").text);
 
                 // a sequence's lines: 移动 up, then 显示 down
@@ -225,6 +253,7 @@ namespace Tests
                 rows.GetChild(1).GetComponent<Button>().onClick.Invoke();
                 Click(E + "OrderValuesUI/DownButton");
                 Assert.Equal(new[] { "1移动", "2显示", "3隐藏" }, rows.Cast<Transform>().Skip(1).Select(r => r.Find("Text").GetComponent<Text>().text + r.Find("NameText").GetComponent<Text>().text));
+                Click(E + "OrderValuesUI/ConfirmButton");
                 Click(E + "OrderValuesUI/ConfirmButton");
                 Assert.Equal("l3&|u移动&|nl1&|u显示&|nl2&|u隐藏&|n", node.data.controlValue);
 
