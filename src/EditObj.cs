@@ -140,26 +140,29 @@ public class EditObj : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
                 if (EventSystem.current.currentSelectedGameObject != null)
                 {
                     isScale = true;
-                    // Size is measured from the top-left position to the cursor. Button names must
-                    // match exactly, or the size is left unchanged.
-                    switch (EventSystem.current.currentSelectedGameObject.name)
+                    // Size is measured from the corner opposite the dragged one to the cursor; end is
+                    // the bottom-right corner. Button names must match exactly, or the size is left
+                    // unchanged.
+                    Vector3 end = transform.position + new Vector3(rectTransform.sizeDelta.x, -rectTransform.sizeDelta.y);
+                    string corner = EventSystem.current.currentSelectedGameObject.name;
+                    switch (corner)
                     {
                         case "UpLeftButton":
-                            rectTransform.sizeDelta = new Vector2(transform.position.x - Input.mousePosition.x, Input.mousePosition.y - transform.position.y);
+                            rectTransform.sizeDelta = new Vector2(end.x - Input.mousePosition.x, Input.mousePosition.y - end.y);
                             break;
                         case "UpRightButton":
-                            rectTransform.sizeDelta = new Vector2(Input.mousePosition.x - transform.position.x, Input.mousePosition.y - transform.position.y);
+                            rectTransform.sizeDelta = new Vector2(Input.mousePosition.x - transform.position.x, Input.mousePosition.y - end.y);
                             break;
                         case "DownLeftButton":
-                            rectTransform.sizeDelta = new Vector2(transform.position.x - Input.mousePosition.x, transform.position.y - Input.mousePosition.y);
+                            rectTransform.sizeDelta = new Vector2(end.x - Input.mousePosition.x, transform.position.y - Input.mousePosition.y);
                             break;
                         case "DownRightButton":
                             rectTransform.sizeDelta = new Vector2(Input.mousePosition.x - transform.position.x, transform.position.y - Input.mousePosition.y);
                             break;
                     }
 
-                    // Clamped to minSize so a corner dragged past the pivot cannot give a zero or
-                    // negative size.
+                    // Clamped to minSize so a corner dragged past the opposite corner cannot give a
+                    // zero or negative size.
                     if (rectTransform.sizeDelta.x < minSize.x)
                     {
                         rectTransform.sizeDelta = new Vector2(minSize.x, rectTransform.sizeDelta.y);
@@ -168,6 +171,17 @@ public class EditObj : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
                     if (rectTransform.sizeDelta.y < minSize.y)
                     {
                         rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, minSize.y);
+                    }
+
+                    // A left or upper corner moves the top-left position, so the opposite edges stay.
+                    if (corner == "UpLeftButton" || corner == "DownLeftButton")
+                    {
+                        transform.position = new Vector3(end.x - rectTransform.sizeDelta.x, transform.position.y, transform.position.z);
+                    }
+
+                    if (corner == "UpLeftButton" || corner == "UpRightButton")
+                    {
+                        transform.position = new Vector3(transform.position.x, end.y + rectTransform.sizeDelta.y, transform.position.z);
                     }
                 }
                 else

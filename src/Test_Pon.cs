@@ -76,7 +76,7 @@ public class Test_Pon : MonoBehaviour
 		vec = gameObj.transform.TransformDirection (Vector3.up);
 		if (Physics.Raycast (gameObj.transform.position, vec, out hit, 1000, (1 << LayerMask.NameToLayer ("transform")))) {
 			if (StartScript.GetUUID (gameObj) != StartScript.GetUUID (hit.transform.gameObject)) {
-				float _distance = hit.point.y - gameObj.transform.position.y;
+				float _distance = hit.distance;
 				if (Mathf.Abs (_distance) > 0.055f) {
 					Debug.DrawLine (gameObj.transform.position, hit.point, Color.red);
 					pon_Value = 2 * _distance;
@@ -87,7 +87,7 @@ public class Test_Pon : MonoBehaviour
 
 					WorldToUIPoint (textPlusX.gameObject, (hit.point + gameObj.transform.position) / 2);
 					textPlusX.enabled = true;
-					textPlusX.GetComponent<Text> ().text = string.Format ("{0:F2}",Mathf.Abs (hit.point.y - gameObj.transform.position.y));
+					textPlusX.GetComponent<Text> ().text = string.Format ("{0:F2}",Mathf.Abs (_distance));
 				}
 			}
 		}
@@ -95,7 +95,7 @@ public class Test_Pon : MonoBehaviour
 		vec = gameObj.transform.TransformDirection (Vector3.down);
 		if (Physics.Raycast (gameObj.transform.position, vec, out hit, 1000, (1 << LayerMask.NameToLayer ("transform")))) {
 			if (StartScript.GetUUID (gameObj) != StartScript.GetUUID (hit.transform.gameObject)) {
-				float _distance = hit.point.y - gameObj.transform.position.y;
+				float _distance = -hit.distance;
 				if (Mathf.Abs (_distance) > 0.055f) {
 					Debug.DrawLine (gameObj.transform.position, hit.point, Color.red);
 					pon_Value = 2 * -_distance;
@@ -106,7 +106,7 @@ public class Test_Pon : MonoBehaviour
 
 					WorldToUIPoint (textMinusX.gameObject, (hit.point + gameObj.transform.position) / 2);
 					textMinusX.enabled = true;
-					textMinusX.GetComponent<Text> ().text = string.Format ("{0:F2}",Mathf.Abs (hit.point.y - gameObj.transform.position.y));
+					textMinusX.GetComponent<Text> ().text = string.Format ("{0:F2}",Mathf.Abs (_distance));
 				}
 			}
 		}
@@ -124,7 +124,7 @@ public class Test_Pon : MonoBehaviour
 		vec = gameObj.transform.TransformDirection (Vector3.left);
 		if (Physics.Raycast (gameObj.transform.position, vec, out hit, 1000, (1 << LayerMask.NameToLayer ("transform")))) {
 			if (StartScript.GetUUID (gameObj) != StartScript.GetUUID (hit.transform.gameObject)) {
-				float _distance = hit.point.x - gameObj.transform.position.x;
+				float _distance = -hit.distance;
 				if (Mathf.Abs (_distance) > 0.055f) {
 					Debug.DrawLine (gameObj.transform.position, hit.point, Color.red);
 					pon_Value = 2 * -_distance;
@@ -135,7 +135,7 @@ public class Test_Pon : MonoBehaviour
 
 					WorldToUIPoint (textMinusY.gameObject, (hit.point + gameObj.transform.position) / 2);
 					textMinusY.enabled = true;
-					textMinusY.GetComponent<Text> ().text = string.Format("{0:F2}",Mathf.Abs (hit.point.x - gameObj.transform.position.x));
+					textMinusY.GetComponent<Text> ().text = string.Format("{0:F2}",Mathf.Abs (_distance));
 				}
 			}
 		}
@@ -143,7 +143,7 @@ public class Test_Pon : MonoBehaviour
 		vec = gameObj.transform.TransformDirection (Vector3.right);
 		if (Physics.Raycast (gameObj.transform.position, vec, out hit, 1000, (1 << LayerMask.NameToLayer ("transform")))) {
 			if (StartScript.GetUUID (gameObj) != StartScript.GetUUID (hit.transform.gameObject)) {
-				float _distance = hit.point.x - gameObj.transform.position.x;
+				float _distance = hit.distance;
 				if (Mathf.Abs (_distance) > 0.055f) {
 					Debug.DrawLine (gameObj.transform.position, hit.point, Color.red);
 					pon_Value = 2 * _distance;
@@ -154,7 +154,7 @@ public class Test_Pon : MonoBehaviour
 
 					WorldToUIPoint (textPlusY.gameObject, (hit.point + gameObj.transform.position) / 2);
 					textPlusY.enabled = true;
-					textPlusY.GetComponent<Text> ().text = string.Format("{0:F2}",Mathf.Abs (hit.point.x - gameObj.transform.position.x));
+					textPlusY.GetComponent<Text> ().text = string.Format("{0:F2}",Mathf.Abs (_distance));
 				}
 			}
 		}
@@ -172,7 +172,7 @@ public class Test_Pon : MonoBehaviour
 		vec = gameObj.transform.TransformDirection (Vector3.forward);
 		if (Physics.Raycast (gameObj.transform.position, vec, out hit, 1000, (1 << LayerMask.NameToLayer ("transform")))) {
 			if (StartScript.GetUUID (gameObj) != StartScript.GetUUID (hit.transform.gameObject)) {
-				float _distance = hit.point.z - gameObj.transform.position.z;
+				float _distance = hit.distance;
 				if (Mathf.Abs (_distance) > 0.055f) {
 					Debug.DrawLine (gameObj.transform.position, hit.point, Color.red);
 					pon_Value = 2 * _distance;
@@ -183,7 +183,7 @@ public class Test_Pon : MonoBehaviour
 
 					WorldToUIPoint (textPlusZ.gameObject, (hit.point + gameObj.transform.position) / 2);
 					textPlusZ.enabled = true;
-					textPlusZ.GetComponent<Text> ().text = string.Format("{0:F2}",Mathf.Abs (hit.point.z - gameObj.transform.position.z));
+					textPlusZ.GetComponent<Text> ().text = string.Format("{0:F2}",Mathf.Abs (_distance));
 				}
 			}
 		}
@@ -191,7 +191,7 @@ public class Test_Pon : MonoBehaviour
 		vec = gameObj.transform.TransformDirection (Vector3.back);
 		if (Physics.Raycast (gameObj.transform.position, vec, out hit, 1000, (1 << LayerMask.NameToLayer ("transform")))) {
 			if (StartScript.GetUUID (gameObj) != StartScript.GetUUID (hit.transform.gameObject)) {
-				float _distance = hit.point.z - gameObj.transform.position.z;
+				float _distance = -hit.distance;
 				if (Mathf.Abs (_distance) > 0.055f) {
 					Debug.DrawLine (gameObj.transform.position, hit.point, Color.red);
 					pon_Value = 2 * -_distance;
@@ -202,7 +202,7 @@ public class Test_Pon : MonoBehaviour
 
 					WorldToUIPoint (textMinusZ.gameObject, (hit.point + gameObj.transform.position) / 2);
 					textMinusZ.enabled = true;
-					textMinusZ.GetComponent<Text> ().text =string.Format("{0:F2}", Mathf.Abs (hit.point.z - gameObj.transform.position.z));
+					textMinusZ.GetComponent<Text> ().text =string.Format("{0:F2}", Mathf.Abs (_distance));
 				}
 			}
 		}

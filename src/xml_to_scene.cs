@@ -677,7 +677,8 @@ public class xml_to_scene : MonoBehaviour
                                 }
                                 obj.GetComponent<TextMesh>().fontSize = int.Parse(node.Attributes[i + 2].Value);
                                 obj.GetComponent<TextMesh>().anchor = (TextAnchor)int.Parse(node.Attributes[i + 3].Value);
-                                obj.GetComponent<TextMesh>().font.name = node.Attributes[i + 4].Value;
+                                if (obj.GetComponent<TextMesh>().font == null || obj.GetComponent<TextMesh>().font.name != node.Attributes[i + 4].Value)
+                                    obj.GetComponent<TextMesh>().font = Font.CreateDynamicFontFromOSFont(node.Attributes[i + 4].Value, obj.GetComponent<TextMesh>().fontSize);
                                 obj.GetComponent<TextMesh>().fontStyle = (FontStyle)int.Parse(node.Attributes[i + 5].Value);
                                 obj.GetComponent<TextMesh>().text = node.Attributes[i + 6].Value;
                                 obj.GetComponent<TextMesh>().color = new Color(str_to_rgb(node.Attributes[i + 7].Value).r,
@@ -871,7 +872,9 @@ public class xml_to_scene : MonoBehaviour
         download_list_count = counts;
        
 
-        if (download_list_count > 0)
+        // Asset bundle and particle models (the entries that are not .obj) are loaded in the loop
+        // below too.
+        if (download_list_count > 0 || xnl.Count > counts)
         {
             now_status = download_status.begindownload;
 
@@ -918,6 +921,8 @@ public class xml_to_scene : MonoBehaviour
                             yield return www3;
                             GameObject objs;
                             objs = Instantiate(www3.assetBundle.LoadAsset(xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty))) as GameObject;
+                            www3.assetBundle.Unload(false);
+                            www3.Dispose();
 
                             objs.transform.parent = GameObject.Find("ParentObjcopy").transform;
                             objs.name = xnl[i1].Attributes[0].Value;
@@ -937,11 +942,15 @@ public class xml_to_scene : MonoBehaviour
                             WWW www3 = new WWW("file://" + filepath + @"Particle\" + xnl[i1].Attributes[0].Value.Replace("_particle.unity3d", string.Empty) + "\\" + xnl[i1].Attributes[0].Value);
                             yield return www3;
                             objs = Instantiate(www3.assetBundle.LoadAsset(xnl[i1].Attributes[0].Value.Replace("_particle.unity3d", string.Empty))) as GameObject;
+                            www3.assetBundle.Unload(false);
+                            www3.Dispose();
                         }else if (xnl[i1].Attributes[0].Value.Contains("_prefab.unity3d"))
                         {
                             WWW www3 = new WWW("file://" + filepath + @"Particle\" + xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty) + "\\" + xnl[i1].Attributes[0].Value);
                             yield return www3;
                             objs = Instantiate(www3.assetBundle.LoadAsset(xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty))) as GameObject;
+                            www3.assetBundle.Unload(false);
+                            www3.Dispose();
                         }
 
 

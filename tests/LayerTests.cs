@@ -93,6 +93,11 @@ namespace Tests
                 Do("mouse 100 100");
                 Assert.Equal(new Vector3(300, -40, 0), item.transform.localPosition);
                 Assert.Equal(new Vector2(300, 160), Size(text));
+
+                // an upper-left corner keeps the lower-right one in place
+                Do("pointer " + text + " up", "mouse 380 680", "pointer " + text + "/Mask/UpLeftButton down");
+                Assert.Equal(new Vector2(320, 180), Size(text));
+                Assert.Equal(new Vector3(280, -20, 0), item.transform.localPosition);
             }
         }
 
@@ -246,6 +251,11 @@ namespace Tests
                 Assert.False(pon.textPlusX.enabled);
                 Assert.Equal(0, pon.transform.Find("CubeX").localScale.y);
                 Assert.False(pon.textPlusZ.enabled);
+
+                target.transform.rotation = Quaternion.Euler(0, 0, 90); // local up: world -X; local left: world -Y
+                Engine.Frame();
+                Assert.Equal("2.00", pon.textPlusX.text);
+                Assert.Equal("2.50", pon.textMinusY.text);
 
                 Do("call ParentObj/target/Test_Pon Test_Pon GetObj null");
                 Assert.Equal(Vector3.zero, pon.transform.localScale);

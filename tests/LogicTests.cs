@@ -231,6 +231,7 @@ namespace Tests
                 var c = g.Obj("c");
                 var click = g.R("a", 0, "点击");
                 g.Line(click, g.L("a", 1, "wave"));
+                g.Line(click, g.L("a", 3, "nope")); // no such clip: length 0, the other lines still run
                 g.Line(g.R("a", 1), g.L("c", 0, "隐藏"));
                 g.Line(click, g.L("d", 0, "jump"));
                 g.Line(click, g.L("v", 1, "开始"));

@@ -153,7 +153,15 @@ namespace Tests
         {
             using (var w = new Workspace())
             {
-                Player(w, Xml(
+                // a bundle model and no .obj one; the bundle's text mesh shares its font with the bundle
+                string data = w.Root + "/player/rplayer_export_Data/";
+                Directory.CreateDirectory(data + "ABModel/sign");
+                Directory.CreateDirectory(data + "Data");
+                File.WriteAllText(data + "ABModel/sign/sign_prefab.unity3d", "");
+                File.WriteAllText(data + "Data/NoisyData.txt", "[{\"type\":\"sign\",\"path\":\"p\"}]");
+                Engine.RegisterAsset("sign", () => new GameObject("sign", typeof(TextMesh)));
+                Player(w, Xml("<modellist file=\"sign_prefab.unity3d\" />",
+                    "<node name=\"Sign\" tag=\"Model\" layer=\"8\" active=\"True\" model=\"sign_prefab.unity3d\" u=\"\" p=\"\" s=\"\" r=\"(0,0,0)\" class0=\"UnityEngine.TextMesh\" al=\"1\" fs=\"9\" an=\"4\" fo=\"SimHei\" st=\"1\" t=\"hi\" c=\"RGBA(0,1,0,1)\" />",
                     // Untagged: the transform values are not applied; alpha < 1: transparent material; field nodes become children
                     N("Glass", "Untagged", "(5,5,5)", Mat(1, "none", "RGBA(1,1,1,0.5)"),
                         N("uuid:g-1", "Untagged", "(0,0,0)") + N("name:玻璃", "Untagged", "(0,0,0)") + N("x", "Untagged", "(0,0,0)", "", N("needsave:true", "Untagged", "(0,0,0)"))),
@@ -175,6 +183,8 @@ namespace Tests
                 var light = off.GetComponent<Light>();
                 Assert.False(off.activeSelf || light.enabled);
                 Assert.True(light.shadows == LightShadows.Soft && light.color == new Color(1, 0, 0, 0)); // colour parsed up to the bad part
+                Assert.Equal("SimHei", Workspace.Find("ParentObj/Sign").GetComponent<TextMesh>().font.name);
+                Assert.Equal("Arial", Workspace.Find("ParentObjcopy/sign_prefab.unity3d").GetComponent<TextMesh>().font.name);
             }
         }
 

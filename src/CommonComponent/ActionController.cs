@@ -102,7 +102,7 @@ namespace CommonComponent
 			{
 				{"匀速运动", "Linear"},
 				{"加速后回弹", "OutBack"},
-				{"匀减速", "InQuad"},
+				{"匀减速", "OutQuad"},
 				{"先加速后减速", "InOutQuad"},
 				{"先加速后加速", "InOutCubic"},
 			};
@@ -413,7 +413,7 @@ namespace CommonComponent
 			{
 				tAni.Play(aniName);
 				Debug.Log("find anim...");
-				return tAni.GetClip(aniName).length;
+				return tAni.GetClip(aniName) != null ? tAni.GetClip(aniName).length : 0;
 			}
 			Animator tAnimator = obj.GetComponentInChildren<Animator>();
 			if (tAnimator != null)
@@ -679,7 +679,7 @@ namespace CommonComponent
 				// The file path is built from the component name with the fixed prefix removed.
 				string content = tComponentData.name.Replace("图文内容\r", string.Empty);
 				Debug.Log(tData[1].ToString()+","+content+","+tComponentData.name );
-				string path = tData[2] + "/Data/ContentImage" + content + ".txt";
+				string path = tData[1] + "/Data/ContentImage" + content + ".txt";
 				fActionTime = ShowImgText(path, 1);
 			}
 			else if (tComponentData.type == ComponentType.Control)

@@ -351,6 +351,7 @@ namespace UnityEngine
     {
         internal AssetBundle(string file) { name = System.IO.Path.GetFileName(file); }
         public Object LoadAsset(string name) => Engine.Asset(name);
+        public void Unload(bool unloadAllLoadedObjects) { }
     }
 }
 

@@ -167,6 +167,7 @@ namespace UnityEngine
     {
         public Font() { }
         public Font(string name) { this.name = name; }
+        public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname);
     }
 
     public class Shader : Object
