@@ -42,7 +42,7 @@ public class PositionNode : MonoBehaviour
     {
         Linear,
         OutBack,
-        InQuad,
+        OutQuad,
         InOutQuad,
         InOutCubic
     }

@@ -65,7 +65,7 @@ namespace Tests
                 Click(P + "PreviewButton");
                 var copy = Workspace.Find("NodeParentObj").transform.GetChild(1);
                 Engine.Run(0.5f);
-                Assert.InRange(copy.localPosition.x, 1.8f, 2.2f); // 匀减速 (InQuad) from (1,2,3): a quarter of the way
+                Assert.InRange(copy.localPosition.x, 3.8f, 4.2f); // 匀减速 (OutQuad) from (1,2,3): three quarters of the way
                 Engine.Run(0.6f);
                 Near(new Vector3(5, 0, -2), copy.localPosition);
                 Click(P + "CloseButton");
