@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 7: the asset store of the Project scene, with the web-service stand-in's samples.</summary>
+    /// <summary>The asset store of the Project scene, with the web-service stand-in's samples.</summary>
     public class AssetStoreTests
     {
         const string W = "Canvas/EditProjectUI/";
@@ -61,7 +61,7 @@ namespace Tests
             .Select(t => t.GetComponent<Button>() == null ? "…" : t.GetComponent<Button>().interactable ? Label(t, "Text") : "[" + Label(t, "Text") + "]"));
 
         [Fact]
-        public void Job7_BrowsePagesDownloadAndCreateAProject()
+        public void BrowsePagesDownloadAndCreateAProject()
         {
             using (var server = new WebService())
             {

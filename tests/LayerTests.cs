@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 14 to 18 in the editor's UI scene, driven by the host's typed commands.</summary>
+    /// <summary>The 2D layer, graph box, colour window, menu and measuring guide of the editor's UI scene, driven by the host's typed commands.</summary>
     public class LayerTests
     {
         const string Content = "Canvas/TextEditUI/ScrollView/Viewport/Content/";

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 4, 5, 6: the project window of the host's Project scene.</summary>
+    /// <summary>The project window of the host's Project scene: new blank or sample projects, open, remove, community, log out.</summary>
     public class ProjectWindowTests
     {
         const string W = "Canvas/EditProjectUI/";
@@ -82,7 +82,7 @@ namespace Tests
         [Theory]
         [InlineData("ARButton", "AR", false)]
         [InlineData("VRButton", "VR", true)]
-        public void Job4_NewBlankProject(string button, string kind, bool chooseFolder)
+        public void NewBlankProject(string button, string kind, bool chooseFolder)
         {
             using (var ws = Open(button))
             {
@@ -111,7 +111,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job5_NewProjectFromADownloadedSample()
+        public void NewProjectFromADownloadedSample()
         {
             using (var ws = Open(null))
             {
@@ -159,7 +159,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job6_OpenRemoveCommunityLogout()
+        public void OpenRemoveCommunityLogout()
         {
             using (var ws = Open(null))
             {

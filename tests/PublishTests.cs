@@ -10,7 +10,7 @@ using ZXing;
 
 namespace Tests
 {
-    /// <summary>Job 22: publish an AR project through the web-service stand-in.</summary>
+    /// <summary>Publish an AR project through the web-service stand-in.</summary>
     public class PublishTests
     {
         const string Panel = "Canvas/ar_post";
@@ -58,7 +58,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job22_PublishDeletesUploadsPollsShowsTheQrAndCleansUp()
+        public void PublishDeletesUploadsPollsShowsTheQrAndCleansUp()
         {
             using (var web = new WebService())
             using (Open(web, "demo", "展会2026"))
