@@ -342,9 +342,8 @@ public class AssetStoreUI : MonoBehaviour
                     assetStorePrefabObjList[i].transform.Find("NameText").GetComponent<Text>().text = jsonData["data"][i]["sampleName"].ToString();
                     var url = jsonData["data"][i]["uriPath"].ToString();
                     var name = jsonData["data"][i]["fileName"].ToString();
-                    var sum = i;
                     var _bytes = imageWWW.bytes;
-                    var butObj = assetStorePrefabObjList[sum].transform.Find("DownlondButton").gameObject;
+                    var butObj = assetStorePrefabObjList[i].transform.Find("DownlondButton").gameObject;
                     _downTypeDic[butObj] = url;
                     if (GetDownlondType(name))
                     {

@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 
-public class Button_Size : MonoBehaviour, IEventSystemHandler, IPointerDownHandler, IPointerUpHandler {
+public class Button_Size : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
     private bool isDown;
     public Graph graph;
     private Graph_Container container;                             // 组件容器引用

@@ -68,19 +68,18 @@ public class EditObj : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         this.gameObject.transform.SetParent(this.transform.parent.parent);
         this.gameObject.transform.SetParent(TextEditManager.Instance.opTextContainer.container);
         //显示到最前面
-        DataModel tempModel = dataModel;
         // Moving the model to the end keeps list order in step with sibling order.
-        TextEditManager.Instance.opTextContainer.dataModelList.Remove(tempModel);
-        TextEditManager.Instance.opTextContainer.dataModelList.Add(tempModel);
+        TextEditManager.Instance.opTextContainer.dataModelList.Remove(dataModel);
+        TextEditManager.Instance.opTextContainer.dataModelList.Add(dataModel);
 
         if (!isLock)
         {
             // A press within 20 px of both the right and bottom edges starts scaling instead of
             // dragging. This relies on position being the top-left corner (pivot 0,1), e.g. x=100
             // with width 200 gives a zone beyond 280.
-            if (Input.mousePosition.x > transform.position.x + ((Transform)transform).GetComponent<RectTransform>().sizeDelta.x - 20)
+            if (Input.mousePosition.x > transform.position.x + transform.GetComponent<RectTransform>().sizeDelta.x - 20)
             {
-                if (Input.mousePosition.y < transform.position.y - ((Transform)transform).GetComponent<RectTransform>().sizeDelta.y + 20)
+                if (Input.mousePosition.y < transform.position.y - transform.GetComponent<RectTransform>().sizeDelta.y + 20)
                 {
                     isScale = true;
                     return;
@@ -134,7 +133,7 @@ public class EditObj : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         // mask must be assigned, because this runs every frame from Update.
         if (mask.activeSelf)
         {
-            RectTransform rectTransform = ((Transform)transform).GetComponent<RectTransform>();
+            RectTransform rectTransform = transform.GetComponent<RectTransform>();
             if (UnityEngine.Input.GetMouseButton(0) && EventSystem.current.IsPointerOverGameObject())//当鼠标落在UGUI控件上返回值是true
             {
                 if (EventSystem.current.currentSelectedGameObject != null)
@@ -205,7 +204,7 @@ public class EditObj : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         {
             Cursor.visible = true;
             cursorRawImage.transform.localScale = Vector3.zero;
-            ((Transform)transform).GetComponent<RectTransform>().pivot = new Vector2(0, 1);
+            transform.GetComponent<RectTransform>().pivot = new Vector2(0, 1);
             transform.position = Input.mousePosition + dragOffset;
             isScale = false;
         }

@@ -83,36 +83,36 @@ public class EditProjectUI : MonoBehaviour
         assetStoreObj = parentGO.transform.Find("AssetStoreUI").gameObject;
         unzip = new UnZipClass();
 
-        newProjectButton = (Button)parentGO.transform.Find("EditUI/NewProjectButton").GetComponent<Button>();
-        openProjectButton = (Button)parentGO.transform.Find("EditUI/OpenProjectButton").GetComponent<Button>();
-        assetStoreButton = (Button)parentGO.transform.Find("EditUI/AssetStoreButton").GetComponent<Button>();
-        communityButton = (Button)parentGO.transform.Find("EditUI/CommunityButton").GetComponent<Button>();
-        profilesButton = (Button)parentGO.transform.Find("EditUI/ProfilesButton").GetComponent<Button>(); ;
+        newProjectButton = parentGO.transform.Find("EditUI/NewProjectButton").GetComponent<Button>();
+        openProjectButton = parentGO.transform.Find("EditUI/OpenProjectButton").GetComponent<Button>();
+        assetStoreButton = parentGO.transform.Find("EditUI/AssetStoreButton").GetComponent<Button>();
+        communityButton = parentGO.transform.Find("EditUI/CommunityButton").GetComponent<Button>();
+        profilesButton = parentGO.transform.Find("EditUI/ProfilesButton").GetComponent<Button>();
 
-        nameText = (Text)parentGO.transform.Find("EditUI/ProfilesButton/NameText").GetComponent<Text>();
-        avatarImage = (Image)parentGO.transform.Find("EditUI/ProfilesButton/Image/AvatarImage").GetComponent<Image>();
+        nameText = parentGO.transform.Find("EditUI/ProfilesButton/NameText").GetComponent<Text>();
+        avatarImage = parentGO.transform.Find("EditUI/ProfilesButton/Image/AvatarImage").GetComponent<Image>();
 
         logoutObj = parentGO.transform.Find("EditUI/ProfilesButton/LogoutImage").gameObject;
         logoutButton = parentGO.transform.Find("EditUI/ProfilesButton/LogoutImage/LogoutButton").GetComponent<Button>();
 
         openProjectPrefabObj = parentGO.transform.Find("OpenProjectUI/Scroll View/Viewport/Content/prefabObj").gameObject;
-        newNameText = (Text)parentGO.transform.Find("NewProjectUI/Image/Text").GetComponent<Text>();
+        newNameText = parentGO.transform.Find("NewProjectUI/Image/Text").GetComponent<Text>();
 
         newProjectPrefabObj = parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/PrefabObj").gameObject;
-        moreButton = (Button)parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/MoreButton").GetComponent<Button>();
-        vacancyButton =(Button) parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/VacancyButton").GetComponent<Button>();
-        exampleObj1Button = (Button)parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/ExampleObj1").GetComponent<Button>();
-        exampleObj2Button = (Button)parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/ExampleObj2").GetComponent<Button>();
-        exampleObj3Button = (Button)parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/ExampleObj3").GetComponent<Button>();
+        moreButton = parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/MoreButton").GetComponent<Button>();
+        vacancyButton = parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/VacancyButton").GetComponent<Button>();
+        exampleObj1Button = parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/ExampleObj1").GetComponent<Button>();
+        exampleObj2Button = parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/ExampleObj2").GetComponent<Button>();
+        exampleObj3Button = parentGO.transform.Find("NewProjectUI/Image/Scroll View/Viewport/Content/ExampleObj3").GetComponent<Button>();
 
-        newProject_FoundButton = (Button)parentGO.transform.Find("NewProjectUI/FoundButton").GetComponent<Button>();
-        newProject_changeButton = (Button)parentGO.transform.Find("NewProjectUI/ChangeButton").GetComponent<Button>();
+        newProject_FoundButton = parentGO.transform.Find("NewProjectUI/FoundButton").GetComponent<Button>();
+        newProject_changeButton = parentGO.transform.Find("NewProjectUI/ChangeButton").GetComponent<Button>();
 
-        newProject_NameInputField = (InputField)parentGO.transform.Find("NewProjectUI/NameInputField").GetComponent<InputField>();
-        newProject_PathInputField = (InputField)parentGO.transform.Find("NewProjectUI/PathInputField").GetComponent<InputField>();
+        newProject_NameInputField = parentGO.transform.Find("NewProjectUI/NameInputField").GetComponent<InputField>();
+        newProject_PathInputField = parentGO.transform.Find("NewProjectUI/PathInputField").GetComponent<InputField>();
 
-        arButton = (Button)parentGO.transform.Find("SelectProjectUI/ARButton").GetComponent<Button>();
-        vrButton = (Button)parentGO.transform.Find("SelectProjectUI/VRButton").GetComponent<Button>();
+        arButton = parentGO.transform.Find("SelectProjectUI/ARButton").GetComponent<Button>();
+        vrButton = parentGO.transform.Find("SelectProjectUI/VRButton").GetComponent<Button>();
         StartCoroutine(GetLoading());
         GetConfig();
     }
@@ -222,7 +222,7 @@ public class EditProjectUI : MonoBehaviour
 
         for (int i = arrlist.Count - 1; i >= 0; i--)
         {
-            string[] value = arrlist[i].ToString().Split('*');
+            string[] value = arrlist[i].Split('*');
             if (!Directory.Exists(value[0]))
             {
                 continue;
@@ -661,7 +661,7 @@ public class EditProjectUI : MonoBehaviour
         string year = System.DateTime.Now.Year.ToString();
         string month = System.DateTime.Now.Month.ToString();
         string date = System.DateTime.Now.Day.ToString();
-        if (!Directory.Exists(newProject_PathInputField.GetComponent<InputField>().text.ToString()))
+        if (!Directory.Exists(newProject_PathInputField.GetComponent<InputField>().text))
         {
             if (is_ar == false)
             {
@@ -800,7 +800,7 @@ public class EditProjectUI : MonoBehaviour
     private void CreateFile(string path, string name, string info)
     {
         StreamWriter sw;
-        FileInfo fileInfo = new FileInfo((path + name).ToString());
+        FileInfo fileInfo = new FileInfo(path + name);
         sw = fileInfo.CreateText();
         sw.Close();
         sw.Dispose();

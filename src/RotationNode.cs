@@ -135,9 +135,8 @@ public class RotationNode : MonoBehaviour
             if (null != rotationObj && rotationObj.activeSelf)
             {
                 newRotationObj.transform.localRotation = rotationObj.transform.localRotation;
-                Vector3 _v = rotationV3;
-                Debug.Log("Vector3 =" + _v);
-                newRotationObj.transform.DORotate(_v, time_Value, RotateMode.LocalAxisAdd)
+                Debug.Log("Vector3 =" + rotationV3);
+                newRotationObj.transform.DORotate(rotationV3, time_Value, RotateMode.LocalAxisAdd)
                     .SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(PositionNode.type), easeDropdown.value)));
             }
             else

@@ -32,8 +32,8 @@ public class Vive_VR : MonoBehaviour {
 
                 // Rotation offsets are added to 90 and -180, e.g. 10 and 20 give (100, -160, 0).
                 // float.Parse follows the current culture's decimal separator.
-                viveObj.transform.localEulerAngles = new Vector3(90 + float.Parse(arr[4].ToString()), -180 + float.Parse(arr[5].ToString()), 0);
-                viveObj.transform.localPosition = new Vector3(float.Parse(arr[1].ToString()), float.Parse(arr[2].ToString()), float.Parse(arr[3].ToString()));
+                viveObj.transform.localEulerAngles = new Vector3(90 + float.Parse(arr[4]), -180 + float.Parse(arr[5]), 0);
+                viveObj.transform.localPosition = new Vector3(float.Parse(arr[1]), float.Parse(arr[2]), float.Parse(arr[3]));
 
                 viveObj.transform.localScale = Vector3.one;
             }

@@ -25,7 +25,6 @@ public class export_vr : MonoBehaviour {
     /// </summary>
     IEnumerator TweenIE(bool isBo = true)
     {
-        var vec = Vector3.one;
         //从场景7回到场景6
         if (isBo) {
             GetComponent<DOTweenAnimation>().DOPlayBackwards();
@@ -48,7 +47,6 @@ public class export_vr : MonoBehaviour {
                 this.transform.localScale = Vector3.zero;
             }
         } else {
-            vec = Vector3.zero;
             if (transform.localScale.x < 0.05f) {
                 while (this.transform.localScale.x < 1) {
                     this.transform.localScale += new Vector3(0.01f, 0.01f, 0.01f);

@@ -210,10 +210,9 @@ public class inputMessage
                 string newName = ofn.fileTitle.Replace(".obj", string.Empty);
                 Directory.CreateDirectory(modelFileName + "/" + newName);
                 StartScript.SetByte(ofn.file, modelFileName + "/" + newName + "/" + ofn.fileTitle);
-                string tempFile = ofn.file;
                 // Removing the title from the full path leaves the source folder, e.g.
                 // "C:\m\car.obj" becomes "C:\m\".
-                string _ip = tempFile.Replace(ofn.fileTitle, string.Empty);
+                string _ip = ofn.file.Replace(ofn.fileTitle, string.Empty);
                 GetRest(_ip, newName);
                 ofName = "obj";
             }

@@ -441,7 +441,7 @@ public class xml_to_scene : MonoBehaviour
             {
                 int cont = 0;
                 obj.name = node.Attributes[0].Value;
-                obj.tag = node.Attributes[1].Value.ToString();
+                obj.tag = node.Attributes[1].Value;
                 obj.layer = int.Parse(node.Attributes[2].Value);
                 obj.SetActive(bool.Parse(node.Attributes[3].Value));
                 for (int i = 0; i < node.Attributes.Count; i++)
@@ -595,7 +595,7 @@ public class xml_to_scene : MonoBehaviour
                                 i += 4;
                                 break;
                             case "UnityEngine.MeshRenderer":
-                                if ((bool)obj.GetComponent<MeshRenderer>())
+                                if (obj.GetComponent<MeshRenderer>())
                                 {
                                     obj.GetComponent<MeshRenderer>().enabled = bool.Parse(node.Attributes[i + 1].Value);
                                 }

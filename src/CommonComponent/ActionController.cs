@@ -326,7 +326,7 @@ namespace CommonComponent
 				string tPlatform = data.ToString();
 				if (tPlatform == "video")
 				{
-					MediaPlayer tMedia = obj.transform.Find("MediaPlayer").GetComponent<MediaPlayer>() as MediaPlayer;
+					MediaPlayer tMedia = obj.transform.Find("MediaPlayer").GetComponent<MediaPlayer>();
 					if (tMedia != null)
 					{
 						obj.GetComponent<VideoModel>().Video_Play();
@@ -338,7 +338,7 @@ namespace CommonComponent
 				else if (tPlatform == "mp3")
 				{
 					obj.gameObject.SetActive(true);
-					MusicPlayer tMusicPlayer = obj.GetComponent<MusicPlayer>() as MusicPlayer;
+					MusicPlayer tMusicPlayer = obj.GetComponent<MusicPlayer>();
 					if (tMusicPlayer != null)
 					{
 						tMusicPlayer.play();
@@ -351,7 +351,7 @@ namespace CommonComponent
 				string tPlatform = data.ToString();
 				if (tPlatform == "video")
 				{
-					MediaPlayer tMedia = obj.transform.Find("MediaPlayer").GetComponent<MediaPlayer>() as MediaPlayer;
+					MediaPlayer tMedia = obj.transform.Find("MediaPlayer").GetComponent<MediaPlayer>();
 					if (tMedia != null)
 					{
 						tMedia.Pause();
@@ -359,7 +359,7 @@ namespace CommonComponent
 				}
 				else if (tPlatform == "mp3")
 				{
-					MusicPlayer tMusicPlayer = obj.GetComponent<MusicPlayer>() as MusicPlayer;
+					MusicPlayer tMusicPlayer = obj.GetComponent<MusicPlayer>();
 					if (tMusicPlayer != null)
 					{
 						tMusicPlayer.pause();
@@ -371,7 +371,7 @@ namespace CommonComponent
 				string tPlatform = data.ToString();
 				if (tPlatform == "video")
 				{
-					MediaPlayer tMedia = obj.transform.Find("MediaPlayer").GetComponent<MediaPlayer>() as MediaPlayer;
+					MediaPlayer tMedia = obj.transform.Find("MediaPlayer").GetComponent<MediaPlayer>();
 					if (tMedia != null)
 					{
 						obj.GetComponent<VideoModel>().Video_Stop();
@@ -379,7 +379,7 @@ namespace CommonComponent
 				}
 				else if (tPlatform == "mp3")
 				{
-					MusicPlayer tMusicPlayer = obj.GetComponent<MusicPlayer>() as MusicPlayer;
+					MusicPlayer tMusicPlayer = obj.GetComponent<MusicPlayer>();
 					if (tMusicPlayer != null)
 					{
 						tMusicPlayer.stop();
@@ -543,9 +543,7 @@ namespace CommonComponent
 		/// <param name="lineID">Line I.</param>
 		private LineData GetLineLinkNode(string lineID)
 		{
-			LineData lineData = GraphicsDataParser.GetInstance().Data.GetLineDataWithID(lineID);
-			
-			return lineData;
+			return GraphicsDataParser.GetInstance().Data.GetLineDataWithID(lineID);
 		}
 
 		/// <summary>
@@ -896,8 +894,7 @@ namespace CommonComponent
 			{
 				NodeData tLeftNodeData = GetNodeWithIndex(componentData, 0, true);
 				NodeData tRightNodeData = GetNodeWithIndex(componentData, 0, false);
-				object[] tMsg;
-				tMsg  = new object[3] {componentData, path, tLeftNodeData};
+				object[] tMsg = {componentData, path, tLeftNodeData};
 
 				// The delay comes from left node 0's value, in seconds, and the lines of right
 				// node 0 run after it. float.Parse uses the current culture and throws on

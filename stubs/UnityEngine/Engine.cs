@@ -272,10 +272,9 @@ namespace UnityEngine
                     if (co.stack.Count == 0) { Finish(co); return; }
                     continue;
                 }
-                object y = top.Current;
                 co.frame = Time.frameCount;
                 co.wait = Coroutine.Wait.NextFrame;
-                switch (y)
+                switch (top.Current)
                 {
                     case WaitForSeconds w: co.wait = Coroutine.Wait.Seconds; co.resumeAt = Time.time + w.seconds; break;
                     case WaitForEndOfFrame _: co.wait = Coroutine.Wait.EndOfFrame; break;
