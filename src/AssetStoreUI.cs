@@ -421,8 +421,8 @@ public class AssetStoreUI : MonoBehaviour
                 break;
             case DownlondType.none:
                 butObj.GetComponent<Button>().interactable = true;
-                butObj.transform.Find("DownlondImage").GetComponent<Image>().color = new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f);
-                butObj.transform.Find("DownlondText").GetComponent<Text>().color = new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f);
+                butObj.transform.Find("DownlondImage").GetComponent<Image>().color = Color.white;
+                butObj.transform.Find("DownlondText").GetComponent<Text>().color = Color.white;
                 butObj.transform.Find("DownlondText").GetComponent<Text>().text = "下载";
                 break;
         }
