@@ -80,9 +80,9 @@ public class AssetStoreUI : MonoBehaviour
     /// </summary>
     private int totalPage;
     /// <summary>
-    /// 记录当前分类数目
+    /// 记录当前页数
     /// </summary>
-    private int categoryInt;
+    private int currentPage;
     /// <summary>
     /// token
     /// </summary>
@@ -133,7 +133,7 @@ public class AssetStoreUI : MonoBehaviour
     /// <summary>
     /// 下载进度UI的 loading 条
     /// </summary>
-    private Scrollbar downloadComplete_Scrollbar;
+    private Scrollbar downloadProgress_Scrollbar;
     /// <summary>
     /// 当前分页输入框 goto_input_filed
     /// </summary>
@@ -170,7 +170,7 @@ public class AssetStoreUI : MonoBehaviour
         downloadCompleteImage = parentGO.transform.Find("DownloadCompleteImage").gameObject;
         downloadProgress_SizeButton = parentGO.transform.Find("DownloadProgressImage/SizeButton").GetComponent<Button>();
         downloadProgress_CloseButton = parentGO.transform.Find("DownloadProgressImage/CloseButton").GetComponent<Button>();
-        downloadComplete_Scrollbar = parentGO.transform.Find("DownloadProgressImage/Scrollbar").GetComponent<Scrollbar>();
+        downloadProgress_Scrollbar = parentGO.transform.Find("DownloadProgressImage/Scrollbar").GetComponent<Scrollbar>();
 
         downloadComplete_ConfirmButton = parentGO.transform.Find("DownloadCompleteImage/ConfirmButton").GetComponent<Button>();
         downloadComplete_IfToggle = parentGO.transform.Find("DownloadCompleteImage/IfToggle").GetComponent<Toggle>();
@@ -199,16 +199,16 @@ public class AssetStoreUI : MonoBehaviour
         });
         pageUpButton.onClick.AddListener(() =>
         {
-            if (categoryInt > 1)
+            if (currentPage > 1)
             {
-                StartCoroutine(GetInitIE(categoryInt - 1));
+                StartCoroutine(GetInitIE(currentPage - 1));
             }
         });
         pageDownButton.onClick.AddListener(() =>
         {
-            if (categoryInt < totalPage)
+            if (currentPage < totalPage)
             {
-                StartCoroutine(GetInitIE(categoryInt + 1));
+                StartCoroutine(GetInitIE(currentPage + 1));
             }
         });
         downloadProgress_SizeButton.onClick.AddListener(() =>
@@ -281,15 +281,15 @@ public class AssetStoreUI : MonoBehaviour
                 else
                 {
                     SetCurrentPage(value, totalPage, true);
-                    foreach (var _totalPageObjList in totalPageObjList)
+                    foreach (var totalPageObj in totalPageObjList)
                     {
-                        if (_totalPageObjList.transform.Find("Text").GetComponent<Text>().text == value.ToString())
+                        if (totalPageObj.transform.Find("Text").GetComponent<Text>().text == value.ToString())
                         {
-                            _totalPageObjList.GetComponent<Button>().interactable = false;
+                            totalPageObj.GetComponent<Button>().interactable = false;
                         }
                         else
                         {
-                            _totalPageObjList.GetComponent<Button>().interactable = true;
+                            totalPageObj.GetComponent<Button>().interactable = true;
                         }
                     }
                 }
@@ -337,7 +337,7 @@ public class AssetStoreUI : MonoBehaviour
                             assetStorePrefabObjList[i].transform.Find("IconImage").GetComponent<RawImage>().texture = imageWWW.texture;
                         }
                     }
-                    categoryInt = value;
+                    currentPage = value;
                     assetStorePrefabObjList[i].SetActive(true);
                     assetStorePrefabObjList[i].transform.Find("NameText").GetComponent<Text>().text = jsonData["data"][i]["sampleName"].ToString();
                     var url = jsonData["data"][i]["uriPath"].ToString();
@@ -364,7 +364,7 @@ public class AssetStoreUI : MonoBehaviour
                     }
                 }
                 loginTween.SetActive(false);
-                categoryInt = value;
+                currentPage = value;
                 SetCurrentPage(value, totalPage, true);
             }
         }
@@ -471,7 +471,7 @@ public class AssetStoreUI : MonoBehaviour
         downloadProgressImage.GetComponent<DOTweenAnimation>().DOPlayForward();
         while (!www.isDone)
         {
-            downloadComplete_Scrollbar.size = www.progress * 100 * 0.005f;
+            downloadProgress_Scrollbar.size = www.progress * 100 * 0.005f;
             addressImage_Scrollbar.fillAmount = www.progress * 100 * 0.01f;
             yield return null;
         }
@@ -488,11 +488,11 @@ public class AssetStoreUI : MonoBehaviour
 
                 while (!File.Exists(Application.streamingAssetsPath + "/" + name.Replace(".zip", string.Empty) + "/" + name))
                 {
-                    downloadComplete_Scrollbar.size += 0.001f;
+                    downloadProgress_Scrollbar.size += 0.001f;
                     yield return new WaitForSeconds(0.01f);
                 }
             }
-            downloadComplete_Scrollbar.size = 1f;
+            downloadProgress_Scrollbar.size = 1f;
             yield return new WaitForSeconds(1f);
             downloadProgressImage.GetComponent<DOTweenAnimation>().DOPlayBackwards();
             yield return new WaitForSeconds(1f);
@@ -613,15 +613,15 @@ public class AssetStoreUI : MonoBehaviour
     /// </summary>
     private void OnClickTotalPageObj()
     {
-        foreach (var _totalPageObjList in totalPageObjList)
+        foreach (var totalPageObj in totalPageObjList)
         {
-            var but = _totalPageObjList.GetComponent<Button>();
+            var but = totalPageObj.GetComponent<Button>();
             but.interactable = true;
             but.onClick.RemoveAllListeners();
             but.onClick.AddListener(() =>
             {
                 // 按钮上当前显示的页数（翻页后按钮会重新编号）
-                var value = int.Parse(_totalPageObjList.transform.Find("Text").GetComponent<Text>().text);
+                var value = int.Parse(totalPageObj.transform.Find("Text").GetComponent<Text>().text);
                 foreach (var pageObj in totalPageObjList)
                 {
                     pageObj.GetComponent<Button>().interactable = true;
@@ -665,11 +665,6 @@ public class AssetStoreUI : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// 在指定位置写入文件 并不本覆盖
-    /// </summary>
-    /// <param name="path"></param>
-    /// <param name="info"></param>
     private static bool IsInsideFolder(string baseFolder, string path)
     {
         var root = Path.GetFullPath(baseFolder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
@@ -677,6 +672,11 @@ public class AssetStoreUI : MonoBehaviour
         return full.Length > root.Length && full.StartsWith(root, System.StringComparison.OrdinalIgnoreCase);
     }
 
+    /// <summary>
+    /// 在指定位置写入文件 并不本覆盖
+    /// </summary>
+    /// <param name="path"></param>
+    /// <param name="info"></param>
     private void wirteFile(string path, string info)
     {
         StreamWriter sw;

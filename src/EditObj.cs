@@ -105,15 +105,15 @@ public class EditObj : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             isScale = false;
 
             //松手的时候 是10的整数倍
-            int angle = 10;
+            int step = 10;
             // Snaps to 10 units. RoundToInt rounds halves to even, so 125 gives 120 and 135 gives
             // 140.
-            var itransform = Mathf.RoundToInt(transform.localPosition.x / angle) * angle;  //定义被整除后的值 
-            var itransform2 = Mathf.RoundToInt(transform.localPosition.y / angle) * angle;  //定义被整除后的值 
-            var iwidth = Mathf.RoundToInt(this.GetComponent<RectTransform>().sizeDelta.x / angle) * angle;  //定义被整除后的值 
-            var iHeight = Mathf.RoundToInt(this.GetComponent<RectTransform>().sizeDelta.y / angle) * angle;  //定义被整除后的值
+            var ix = Mathf.RoundToInt(transform.localPosition.x / step) * step;  //定义被整除后的值 
+            var iy = Mathf.RoundToInt(transform.localPosition.y / step) * step;  //定义被整除后的值 
+            var iwidth = Mathf.RoundToInt(this.GetComponent<RectTransform>().sizeDelta.x / step) * step;  //定义被整除后的值 
+            var iHeight = Mathf.RoundToInt(this.GetComponent<RectTransform>().sizeDelta.y / step) * step;  //定义被整除后的值
             this.GetComponent<RectTransform>().sizeDelta = new Vector2(iwidth, iHeight);
-            transform.localPosition = new Vector3(itransform, itransform2);
+            transform.localPosition = new Vector3(ix, iy);
             // Recorded after snapping so the stored fractions match the snapped layout.
             dataModel.pos_x = transform.localPosition.x / TextEditManager.Instance.opTextContainer.containerSize.x;
             dataModel.pos_y = transform.localPosition.y / TextEditManager.Instance.opTextContainer.containerSize.y;

@@ -60,7 +60,7 @@ public class EditProjectUI : MonoBehaviour
     Button newProject_FoundButton, newProject_changeButton;
     InputField newProject_PathInputField;
     InputField newProject_NameInputField;
-    string dd = string.Empty;
+    string projectType = string.Empty;
     #endregion
 
     //AR VR模板
@@ -560,11 +560,11 @@ public class EditProjectUI : MonoBehaviour
     {
         if (is_ar == false)
         {
-            dd = "VR";
+            projectType = "VR";
         }
         else
         {
-            dd = "AR";
+            projectType = "AR";
         }
         string path = newProject_PathInputField.GetComponent<InputField>().text.Replace(newProject_NameInputField.GetComponent<InputField>().text + "/", string.Empty);
         unzip.UnZipDirectory(Application.streamingAssetsPath + "/" + _fileName + "/" + _fileName + ".zip", path);
@@ -578,14 +578,14 @@ public class EditProjectUI : MonoBehaviour
         yield return 1;
         if (File.Exists(_btn_path + "/" + _fileName + ".xml"))
         {
-            FileInfo folder = new FileInfo(_btn_path + "/" + _fileName + ".xml");
-            folder.MoveTo(_btn_path + "/" + newProject_NameInputField.GetComponent<InputField>().text + ".xml");
+            FileInfo file = new FileInfo(_btn_path + "/" + _fileName + ".xml");
+            file.MoveTo(_btn_path + "/" + newProject_NameInputField.GetComponent<InputField>().text + ".xml");
         }
         yield return 1;
         if (File.Exists(_btn_path + "/" + _fileName + ".txt"))
         {
-            FileInfo folder = new FileInfo(_btn_path + "/" + _fileName + ".txt");
-            folder.MoveTo(_btn_path + "/" + newProject_NameInputField.GetComponent<InputField>().text + ".txt");
+            FileInfo file = new FileInfo(_btn_path + "/" + _fileName + ".txt");
+            file.MoveTo(_btn_path + "/" + newProject_NameInputField.GetComponent<InputField>().text + ".txt");
         }
         yield return 1;
         if (!Directory.Exists(btn_path + "Texture"))
@@ -593,7 +593,7 @@ public class EditProjectUI : MonoBehaviour
 
             Directory.CreateDirectory(btn_path + "Texture");
             yield return 1;
-            StartScript.SetCopy(Application.dataPath + "/LightPrefabs/ImagePrefabs", btn_path + "Texture", dd);
+            StartScript.SetCopy(Application.dataPath + "/LightPrefabs/ImagePrefabs", btn_path + "Texture", projectType);
             yield return 1;
         }
 
@@ -612,7 +612,7 @@ public class EditProjectUI : MonoBehaviour
         {
 			Directory.CreateDirectory(btn_path + "Source");
 			yield return 1;
-            StartScript.SetCopy(Application.dataPath + "/LightPrefabs/Mp4Prefabs", btn_path + "Source", dd);
+            StartScript.SetCopy(Application.dataPath + "/LightPrefabs/Mp4Prefabs", btn_path + "Source", projectType);
             yield return 1;
         }
        
@@ -631,14 +631,14 @@ public class EditProjectUI : MonoBehaviour
         {
         	Directory.CreateDirectory(btn_path + "Model");
 			yield return 1;
-       		StartScript.SetCopy(Application.dataPath + "/LightPrefabs/ModelPrefabs", btn_path + "Model", dd);
+       		StartScript.SetCopy(Application.dataPath + "/LightPrefabs/ModelPrefabs", btn_path + "Model", projectType);
 			yield return 1;
         }
         if (!Directory.Exists(btn_path + "Avi"))
         {
             Directory.CreateDirectory(btn_path + "Avi");
             yield return 1;
-            StartScript.SetCopy(Application.dataPath + "/LightPrefabs/AVIPrefabs", btn_path + "Avi", dd);
+            StartScript.SetCopy(Application.dataPath + "/LightPrefabs/AVIPrefabs", btn_path + "Avi", projectType);
             yield return 1;
         }
         if (!Directory.Exists(btn_path + "Data"))
@@ -665,11 +665,11 @@ public class EditProjectUI : MonoBehaviour
         {
             if (is_ar == false)
             {
-                dd = "VR";
+                projectType = "VR";
             }
             else
             {
-                dd = "AR";
+                projectType = "AR";
             }
 
             Directory.CreateDirectory(StartScript.WindowsToIOS(newProject_PathInputField.GetComponent<InputField>().text));
@@ -677,13 +677,13 @@ public class EditProjectUI : MonoBehaviour
             CreateFile(StartScript.WindowsToIOS(newProject_PathInputField.GetComponent<InputField>().text), StartScript.WindowsToIOS(newProject_NameInputField.GetComponent<InputField>().text) + ".txt", string.Empty);
 
 
-            wirteFile(Application.dataPath + "/Resources/select_window/config.txt", StartScript.WindowsToIOS(newProject_PathInputField.GetComponent<InputField>().text) + "*" + StartScript.WindowsToIOS(newProject_NameInputField.GetComponent<InputField>().text) + ".xml*" + !is_ar + "*" + year + "-" + month + "-" + date + "*" + dd);
+            wirteFile(Application.dataPath + "/Resources/select_window/config.txt", StartScript.WindowsToIOS(newProject_PathInputField.GetComponent<InputField>().text) + "*" + StartScript.WindowsToIOS(newProject_NameInputField.GetComponent<InputField>().text) + ".xml*" + !is_ar + "*" + year + "-" + month + "-" + date + "*" + projectType);
             string str_oneScene = "<?xml version=\"1.0\" encoding=\"utf-8\"?><root></root>";
             string path_name = StartScript.WindowsToIOS(newProject_PathInputField.GetComponent<InputField>().text) + StartScript.WindowsToIOS(newProject_NameInputField.GetComponent<InputField>().text) + ".xml";
             string path_config = StartScript.WindowsToIOS(newProject_PathInputField.GetComponent<InputField>().text) + StartScript.WindowsToIOS(newProject_NameInputField.GetComponent<InputField>().text) + ".txt";
-            type = dd;
+            type = projectType;
             wirteFile(path_name, str_oneScene);
-            wirteFile(path_config, dd);
+            wirteFile(path_config, projectType);
 
             btn_path = StartScript.WindowsToIOS(newProject_PathInputField.GetComponent<InputField>().text.Replace(".xml", "/"));
             btn_pathorname = btn_path + StartScript.WindowsToIOS(newProject_NameInputField.GetComponent<InputField>().text) + ".xml";
@@ -692,12 +692,12 @@ public class EditProjectUI : MonoBehaviour
             if (!Directory.Exists(btn_path + "Texture"))
             {
                 Directory.CreateDirectory(btn_path + "Texture");
-                StartScript.SetCopy(Application.dataPath + "/LightPrefabs/ImagePrefabs", btn_path + "Texture", dd);
+                StartScript.SetCopy(Application.dataPath + "/LightPrefabs/ImagePrefabs", btn_path + "Texture", projectType);
             }
             if (!Directory.Exists(btn_path + "Source"))
             {
                 Directory.CreateDirectory(btn_path + "Source");
-                StartScript.SetCopy(Application.dataPath + "/LightPrefabs/Mp4Prefabs", btn_path + "Source", dd);
+                StartScript.SetCopy(Application.dataPath + "/LightPrefabs/Mp4Prefabs", btn_path + "Source", projectType);
             }
             if (!Directory.Exists(btn_path + "ABModel"))
             {
@@ -706,7 +706,7 @@ public class EditProjectUI : MonoBehaviour
             if (!Directory.Exists(btn_path + "Model"))
             {
                 Directory.CreateDirectory(btn_path + "Model");
-                StartScript.SetCopy(Application.dataPath + "/LightPrefabs/ModelPrefabs", btn_path + "Model", dd);
+                StartScript.SetCopy(Application.dataPath + "/LightPrefabs/ModelPrefabs", btn_path + "Model", projectType);
             }
 
             if (!Directory.Exists(btn_path + "Particle"))
@@ -716,7 +716,7 @@ public class EditProjectUI : MonoBehaviour
             if (!Directory.Exists(btn_path + "Avi"))
             {
                 Directory.CreateDirectory(btn_path + "Avi");
-                StartScript.SetCopy(Application.dataPath + "/LightPrefabs/AVIPrefabs", btn_path + "Avi", dd);
+                StartScript.SetCopy(Application.dataPath + "/LightPrefabs/AVIPrefabs", btn_path + "Avi", projectType);
             }
             if (!Directory.Exists(btn_path + "Data"))
             {

@@ -27,14 +27,14 @@ public class Graph : MonoBehaviour
 
         public void Follow()
         {
-            RectTransform a = from.Container.GetComponent<RectTransform>();
-            RectTransform b = to.Container.GetComponent<RectTransform>();
-            Vector3 start = a.position + new Vector3(a.sizeDelta.x, -a.sizeDelta.y / 2f, 0);
-            Vector3 end = b.position + new Vector3(0, -b.sizeDelta.y / 2f, 0);
-            Vector3 d = end - start;
+            RectTransform fromRect = from.Container.GetComponent<RectTransform>();
+            RectTransform toRect = to.Container.GetComponent<RectTransform>();
+            Vector3 start = fromRect.position + new Vector3(fromRect.sizeDelta.x, -fromRect.sizeDelta.y / 2f, 0);
+            Vector3 end = toRect.position + new Vector3(0, -toRect.sizeDelta.y / 2f, 0);
+            Vector3 delta = end - start;
             rect.position = start;
-            rect.sizeDelta = new Vector2(d.magnitude, rect.sizeDelta.y);
-            rect.rotation = Quaternion.Euler(0, 0, (float)Math.Atan2(d.y, d.x) * Mathf.Rad2Deg);
+            rect.sizeDelta = new Vector2(delta.magnitude, rect.sizeDelta.y);
+            rect.rotation = Quaternion.Euler(0, 0, (float)Math.Atan2(delta.y, delta.x) * Mathf.Rad2Deg);
         }
     }
 

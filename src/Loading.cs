@@ -43,7 +43,7 @@ public class Loading : MonoBehaviour
         loginText.text = (int)(_progressFloat * 100) + "%";
     }
 
-    public void SetScene(string _name, bool is_ar)
+    public void SetScene(string _path, bool is_ar)
     {
         parentGO.SetActive(true);
         loginText.gameObject.SetActive(true);
@@ -53,12 +53,12 @@ public class Loading : MonoBehaviour
 
         if (is_ar)
         {
-            CreateXml.CreateInstance().GetCreateXml(_name, "ar");
+            CreateXml.CreateInstance().GetCreateXml(_path, "ar");
             UICreateXml.CreateInstance().createXml();
         }
         if (!is_ar)
         {
-            CreateXml.CreateInstance().GetCreateXml(_name, "vr");
+            CreateXml.CreateInstance().GetCreateXml(_path, "vr");
         }
         StartCoroutine(LoadUIScene());
     }

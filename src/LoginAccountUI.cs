@@ -32,7 +32,7 @@ public class LoginAccountUI : MonoBehaviour
     //选中记住密码
     bool is_rememb;
 
-    int sum = 0;
+    int pollCount = 0;
 
     string url;
 
@@ -368,7 +368,7 @@ public class LoginAccountUI : MonoBehaviour
     #region 获取二维码
     IEnumerator GetWeixing()
     {
-        sum = 0;
+        pollCount = 0;
         string[] str_s = new string[0];
         string[] str_id = new string[0];
         string src = string.Empty;
@@ -392,42 +392,42 @@ public class LoginAccountUI : MonoBehaviour
             yield break;
         }
         //获取二维码
-        WWW www1 = new WWW("https://open.weixin.qq.com/" + src);
-        yield return www1;
-        codeRawImage.texture = www1.texture;
+        WWW qrWWW = new WWW("https://open.weixin.qq.com/" + src);
+        yield return qrWWW;
+        codeRawImage.texture = qrWWW.texture;
         //获取微信登陆json
         string wx_code = string.Empty;
 
-        while (sum < 50000)
+        while (pollCount < 50000)
         {
-            WWW www2 = new WWW("https://long.open.weixin.qq.com/connect/l/qrconnect?uuid=" + str_s[str_s.Length - 1]);
-            yield return www2;
+            WWW pollWWW = new WWW("https://long.open.weixin.qq.com/connect/l/qrconnect?uuid=" + str_s[str_s.Length - 1]);
+            yield return pollWWW;
 
-            if (www2.text.Contains("405"))
+            if (pollWWW.text.Contains("405"))
             {
-                wx_code = www2.text.Substring(www2.text.IndexOf("'") + 1, www2.text.IndexOf("';") - www2.text.IndexOf("'") - 1);
+                wx_code = pollWWW.text.Substring(pollWWW.text.IndexOf("'") + 1, pollWWW.text.IndexOf("';") - pollWWW.text.IndexOf("'") - 1);
                 Debug.Log(wx_code);
-                sum = 50000;
+                pollCount = 50000;
             }
             else
             {
-                sum++;
+                pollCount++;
             }
         }
 
-        sum = 0;
+        pollCount = 0;
 
-        sum = 0;
-        WWW www3;
+        pollCount = 0;
+        WWW callbackWWW;
         JsonData json;
         do
         {
-            www3 = new WWW("http://service.example/app-web/wechat/callback/" + str_id[str_id.Length - 1] + "?code=" + wx_code + "&state=" + str_id[str_id.Length - 1]);
-            yield return www3;
-            Debug.Log(www3.url);
+            callbackWWW = new WWW("http://service.example/app-web/wechat/callback/" + str_id[str_id.Length - 1] + "?code=" + wx_code + "&state=" + str_id[str_id.Length - 1]);
+            yield return callbackWWW;
+            Debug.Log(callbackWWW.url);
             try
             {
-                json = JsonMapper.ToObject(www3.text);
+                json = JsonMapper.ToObject(callbackWWW.text);
             }
             catch
             {
@@ -435,15 +435,15 @@ public class LoginAccountUI : MonoBehaviour
             }
             if (json.ContainsKey("success") && bool.Parse(json["success"].ToString()))
             {
-                sum = 50002;
+                pollCount = 50002;
             }
             else
             {
-                sum++;
-                WWW www4 = new WWW("http://service.example/app-web/wechat/waitVerify/" + str_id[str_id.Length - 1]);
-                yield return www4;
-                Debug.Log(www4.text);
-                json = JsonMapper.ToObject(www4.text);
+                pollCount++;
+                WWW verifyWWW = new WWW("http://service.example/app-web/wechat/waitVerify/" + str_id[str_id.Length - 1]);
+                yield return verifyWWW;
+                Debug.Log(verifyWWW.text);
+                json = JsonMapper.ToObject(verifyWWW.text);
                 if (json["code"].ToString().Contains("2"))
                 {
                     //开始登陆
@@ -452,34 +452,34 @@ public class LoginAccountUI : MonoBehaviour
                         Application.OpenURL("http://service.example/app-web/wechat/login");
                         is_OpenUrl = true;
                     }
-                    int sum2 = 0;
+                    int waitCount = 0;
 
-                    while (sum2 < 50000)
+                    while (waitCount < 50000)
                     {
                         if (json["code"].ToString().Contains("1"))
                         {
                             StartCoroutine(GetWeixing());
-                            sum2 = 50000;
+                            waitCount = 50000;
                             yield return null;
                         }
-                        sum2++;
+                        waitCount++;
                     }
 
 
                 }
             }
-        } while (sum < 50000);
-        if (sum == 50000)
+        } while (pollCount < 50000);
+        if (pollCount == 50000)
         {
             Debug.Log("登录失败！");
         }
         else
         {
-            WWW www4 = new WWW("http://service.example/app-web/wechat/waitVerify/" + str_id[str_id.Length - 1]);
-            yield return www4;
+            WWW verifyWWW = new WWW("http://service.example/app-web/wechat/waitVerify/" + str_id[str_id.Length - 1]);
+            yield return verifyWWW;
             try
             {
-                json = JsonMapper.ToObject(www3.text);
+                json = JsonMapper.ToObject(callbackWWW.text);
                 if (json["data"]["userId"].ToString() != null)
                 {
                     accountInputField.text = json["data"]["userId"].ToString();
@@ -493,8 +493,8 @@ public class LoginAccountUI : MonoBehaviour
             catch
             {
             }
-            Debug.Log(www4.text);
-            Debug.Log(www4.url);
+            Debug.Log(verifyWWW.text);
+            Debug.Log(verifyWWW.url);
         }
     }
     #endregion

@@ -15,8 +15,8 @@ public class MusicPlayer : MonoBehaviour
 	}
 
     public string path = string.Empty;
-    string path2 = string.Empty;
-    string staticPath = string.Empty;
+    string fullPath = string.Empty;
+    string openedFileName = string.Empty;
     /// <summary>
     /// 确认path下是否有需要播放的文件，如果有，则暂停当前音频，加载（load）新的音频
     /// </summary>
@@ -25,21 +25,21 @@ public class MusicPlayer : MonoBehaviour
 	{
         // "Source/" is appended directly, so btn_path is expected to end with a separator. The
         // relative path is saved before the existence check, so a missing file is still recorded.
-        path2 = EditProjectUI.btn_path + "Source/" + filename;
+        fullPath = EditProjectUI.btn_path + "Source/" + filename;
         //保存
         NeedJson.Instance.SetPathList(StartScript.GetUUID(this.gameObject),
             "Source/" + filename);
 
-        if (System.IO.File.Exists(path2))
+        if (System.IO.File.Exists(fullPath))
         {
-            // staticPath holds the last opened file name. The same name is not reopened, and the
+            // openedFileName holds the last opened file name. The same name is not reopened, and the
             // file opens without autoplay.
-            if (staticPath != filename)
+            if (openedFileName != filename)
             {
                 mediaPlayer.OpenVideoFromFile(RenderHeads.Media.AVProVideo.MediaPlayer.FileLocation.RelativeToProjectFolder,
-                    path2,
+                    fullPath,
                     false);
-                staticPath = filename;
+                openedFileName = filename;
             }            
         }
         else
@@ -96,7 +96,7 @@ public class MusicPlayer : MonoBehaviour
     public void stop() {
         if (this.mediaPlayer != null)
         {
-            // staticPath is left unchanged here, so loading the same file name after stop does not
+            // openedFileName is left unchanged here, so loading the same file name after stop does not
             // reopen it.
             mediaPlayer.m_VideoPath = null;
             this.mediaPlayer.Stop();

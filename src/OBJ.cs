@@ -41,10 +41,10 @@ public class OBJ : MonoBehaviour
             switch (p[0])
             {
                 case "v":
-                    v.Add(new Vector3(F(p[1]), F(p[2]), F(p[3])));
+                    v.Add(new Vector3(ParseFloat(p[1]), ParseFloat(p[2]), ParseFloat(p[3])));
                     break;
                 case "vt":
-                    vt.Add(new Vector2(F(p[1]), F(p[2])));
+                    vt.Add(new Vector2(ParseFloat(p[1]), ParseFloat(p[2])));
                     break;
                 case "o":
                 case "g":
@@ -133,7 +133,7 @@ public class OBJ : MonoBehaviour
         return i < 0 ? count + i : i - 1;
     }
 
-    static float F(string s)
+    static float ParseFloat(string s)
     {
         return float.Parse(s, CultureInfo.InvariantCulture);
     }
@@ -160,12 +160,12 @@ public class OBJ : MonoBehaviour
             }
             else if (p[0] == "Kd" && name != null && p.Length > 3)
             {
-                colors[name] = new Color(F(p[1]), F(p[2]), F(p[3]), colors[name].a);
+                colors[name] = new Color(ParseFloat(p[1]), ParseFloat(p[2]), ParseFloat(p[3]), colors[name].a);
             }
             else if (p[0] == "d" && name != null)
             {
                 Color c = colors[name];
-                c.a = F(p[1]);
+                c.a = ParseFloat(p[1]);
                 colors[name] = c;
             }
         }

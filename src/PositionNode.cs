@@ -15,7 +15,7 @@ public class PositionNode : MonoBehaviour
     private GameObject go;
     private GameObject obj1;
     private GameObject obj2;
-    private Vector3 rotationV3;
+    private Vector3 positionV3;
     private float time_Value;
     private GameObject parentGO;
     private GameObject positionObj;
@@ -67,7 +67,7 @@ public class PositionNode : MonoBehaviour
         positionObjDropdown = parentGO.transform.Find("PositionObjDropdown").GetComponent<Dropdown>();
         render = Resources.Load<RenderTexture>("NodeCamera");
         Resources.UnloadUnusedAssets();
-        rotationV3 = new Vector3();
+        positionV3 = new Vector3();
         time_Value = 0;
         objList = new List<GameObject>();
         mouse = parentGO.transform.parent.parent.Find("Manager").GetComponent<MouseManager>();
@@ -81,7 +81,7 @@ public class PositionNode : MonoBehaviour
             float out_float;
             if (float.TryParse(var, out out_float))
             {
-                rotationV3 = new Vector3(out_float, rotationV3.y, rotationV3.z);
+                positionV3 = new Vector3(out_float, positionV3.y, positionV3.z);
             }
             else
             {
@@ -93,7 +93,7 @@ public class PositionNode : MonoBehaviour
             float out_float;
             if (float.TryParse(var, out out_float))
             {
-                rotationV3 = new Vector3(rotationV3.x, out_float, rotationV3.z);
+                positionV3 = new Vector3(positionV3.x, out_float, positionV3.z);
             }
             else
             {
@@ -105,7 +105,7 @@ public class PositionNode : MonoBehaviour
             float out_float;
             if (float.TryParse(var, out out_float))
             {
-                rotationV3 = new Vector3(rotationV3.x, rotationV3.y, out_float);
+                positionV3 = new Vector3(positionV3.x, positionV3.y, out_float);
             }
             else
             {
@@ -133,12 +133,12 @@ public class PositionNode : MonoBehaviour
             obj2.transform.localPosition = obj1.transform.localPosition;
             if (null != positionObj && positionObj.activeSelf)
             {
-                rotationV3 = positionObj.transform.localPosition;
-                obj2.transform.DOLocalMove(rotationV3, time_Value).SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(type), easeDropdown.value)));
+                positionV3 = positionObj.transform.localPosition;
+                obj2.transform.DOLocalMove(positionV3, time_Value).SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(type), easeDropdown.value)));
             }
             else
             {
-                obj2.transform.DOLocalMove(rotationV3, time_Value).SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(type), easeDropdown.value)));
+                obj2.transform.DOLocalMove(positionV3, time_Value).SetEase((Ease)Enum.Parse(typeof(Ease), Enum.GetName(typeof(type), easeDropdown.value)));
             }
         });
         positionTypeDropdown.onValueChanged.AddListener((var) =>
@@ -200,7 +200,7 @@ public class PositionNode : MonoBehaviour
         positionObj.transform.localPosition = objList[var].transform.localPosition;
         positionObj.transform.localEulerAngles = objList[var].transform.localEulerAngles;
         positionObj.SetActive(true);
-        rotationV3 = positionObj.transform.localPosition;
+        positionV3 = positionObj.transform.localPosition;
 
         foreach (var item in positionObj.GetComponentsInChildren<Transform>())
         {
@@ -258,9 +258,9 @@ public class PositionNode : MonoBehaviour
     public void Close()
     {
         mouse.isThis = true;
-        vectorData.vector_x_Value = rotationV3.x;
-        vectorData.vector_y_Value = rotationV3.y;
-        vectorData.vector_z_Value = rotationV3.z;
+        vectorData.vector_x_Value = positionV3.x;
+        vectorData.vector_y_Value = positionV3.y;
+        vectorData.vector_z_Value = positionV3.z;
         vectorData.time_Value = time_Value;
         dataObj.GetComponent<Node>().data.vectorData = vectorData;
         Destroy(nodeobj);
@@ -316,7 +316,7 @@ public class PositionNode : MonoBehaviour
 
         if (dataObj.GetComponent<Node>().data.vectorData == null)
         {
-            rotationV3 = Vector3.zero;
+            positionV3 = Vector3.zero;
             time_Value = 0;
             vectorData = new VectorData();
             easeDropdown.value = 0;
@@ -325,7 +325,7 @@ public class PositionNode : MonoBehaviour
         else
         {
             vectorData = dataObj.GetComponent<Node>().data.vectorData;
-            rotationV3 = new Vector3(float.Parse(vectorData.vector_x_Value.ToString()), float.Parse(vectorData.vector_y_Value.ToString()), float.Parse(vectorData.vector_z_Value.ToString()));
+            positionV3 = new Vector3(float.Parse(vectorData.vector_x_Value.ToString()), float.Parse(vectorData.vector_y_Value.ToString()), float.Parse(vectorData.vector_z_Value.ToString()));
             time_Value = float.Parse(vectorData.time_Value.ToString());
 
             if (!string.IsNullOrEmpty(vectorData.ease_Value))
@@ -344,11 +344,11 @@ public class PositionNode : MonoBehaviour
             }
             
             string uuid = vectorData.rotation_uuid;
-            int flag;
-            if (int.TryParse(vectorData.rotation_Type, out flag))
+            int positionType;
+            if (int.TryParse(vectorData.rotation_Type, out positionType))
             {
-                positionTypeDropdown.value = flag - 1;
-                if (flag == 2)
+                positionTypeDropdown.value = positionType - 1;
+                if (positionType == 2)
                 {
                     positionObjDropdown.gameObject.SetActive(true);
                 }
@@ -368,13 +368,13 @@ public class PositionNode : MonoBehaviour
                 }
             }
         }
-        positionXInputField.text = rotationV3.x.ToString();
-        positionYInputField.text = rotationV3.y.ToString();
-        positionZInputField.text = rotationV3.z.ToString();
+        positionXInputField.text = positionV3.x.ToString();
+        positionYInputField.text = positionV3.y.ToString();
+        positionZInputField.text = positionV3.z.ToString();
         timeInputField.text = time_Value.ToString();
-        vectorData.vector_x_Value =rotationV3.x;
-        vectorData.vector_y_Value = rotationV3.y;
-        vectorData.vector_z_Value = rotationV3.z;
+        vectorData.vector_x_Value =positionV3.x;
+        vectorData.vector_y_Value = positionV3.y;
+        vectorData.vector_z_Value = positionV3.z;
         vectorData.time_Value = time_Value;
         vectorData.ease_Value = easeDropdown.captionText.text;
         GameObject.Find("ForwardCamera").transform.Find("Camera_node").gameObject.SetActive(true);

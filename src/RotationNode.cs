@@ -91,9 +91,9 @@ public class RotationNode : MonoBehaviour
 
         rotationYInputField.onEndEdit.AddListener((str) =>
         {
-            if (float.TryParse(str, out float _float0))
+            if (float.TryParse(str, out float _float))
             {
-                rotationV3 = new Vector3(rotationV3.x, _float0, rotationV3.z);
+                rotationV3 = new Vector3(rotationV3.x, _float, rotationV3.z);
             }
             else
             {

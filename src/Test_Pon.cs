@@ -231,9 +231,9 @@ public class Test_Pon : MonoBehaviour
 	/// <summary>     
 	/// 世界坐标到UGUI相对坐标 转换     
 	/// </summary>     
-	/// <param name="cpuinfo">提示文本</param>  
+	/// <param name="label">提示文本</param>  
 	/// <param name="positionV3">用来生成提示文本的世界坐标</param>     
-	public void  WorldToUIPoint(GameObject cpuinfo, Vector3 positionV3)     
+	public void  WorldToUIPoint(GameObject label, Vector3 positionV3)     
 	{         
 		Vector3 _2DPos = Vector3.zero;
 		if (lightCamera.fc.activeSelf) {
@@ -241,6 +241,6 @@ public class Test_Pon : MonoBehaviour
 		} else if (lightCamera.tc.activeSelf) {
 			_2DPos = lightCamera.tc.GetComponent<Camera> ().WorldToScreenPoint (positionV3);
 		}
-		cpuinfo.transform.position = _2DPos;
+		label.transform.position = _2DPos;
 	}
 }

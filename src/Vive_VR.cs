@@ -11,7 +11,7 @@ public class Vive_VR : MonoBehaviour {
     public GameObject weatherObj;
     public GameObject weather_Obj;
 
-    private string name = string.Empty;
+    private string xml_name = string.Empty;
     public static UnityEngine.Object obj;
 
     // Use this for initialization
@@ -25,7 +25,7 @@ public class Vive_VR : MonoBehaviour {
             {
                 string[] arr = File.ReadAllLines(Application.dataPath + "/Vive.txt", Encoding.UTF8);
 
-                name = arr[0];
+                xml_name = arr[0];
                 // The coroutine starts before any number is parsed, so the scene still loads if a
                 // later line is missing or malformed and the catch runs.
                 StartCoroutine(GetXMLObjIE());
@@ -75,12 +75,12 @@ public class Vive_VR : MonoBehaviour {
         // obj and both xml_to_scene_op paths are set before active is invoked.
         obj = www.assetBundle.LoadAsset("xml_to_scenea");
 
-        cyderel.xml_to_scene_op.path = Application.dataPath + "/" + name;
+        cyderel.xml_to_scene_op.path = Application.dataPath + "/" + xml_name;
         cyderel.xml_to_scene_op.all_path = Application.dataPath + "/";
         // 播放器里工程文件就在 dataPath 下（贴图、音频按 btn_path 记录和查找）
         EditProjectUI.btn_path = Application.dataPath + "/";
 
-		xml_to_scene._a ("cyderel.xml_to_scene_op","active",null);
+		xml_to_scene.invoke_static("cyderel.xml_to_scene_op","active",null);
     }
 
 

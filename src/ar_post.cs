@@ -71,7 +71,7 @@ public class ar_post : MonoBehaviour {
         colseButton.onClick.AddListener(delegate ()
         {
             NeedJson.Instance.GetDestroyData();
-            xml_to_scene._a("cyderel.ar_post_op", "inactive", null);
+            xml_to_scene.invoke_static("cyderel.ar_post_op", "inactive", null);
         });
 
         // StopAllCoroutines ends the running poll loop and any pending GetDonelist before
@@ -117,12 +117,12 @@ public class ar_post : MonoBehaviour {
         go();
         yield return 1;
         //获取识别图
-        WWW wwwfile2 = new WWW(identifyPath);
-        yield return wwwfile2;
+        WWW imageWWW = new WWW(identifyPath);
+        yield return imageWWW;
         ui_bar.transform.FindChild("ProgressBarUI_ar2/Text (1)").GetComponent<Text>().text = "正在读图...";
         ui_bar.transform.FindChild("ProgressBarUI_ar2/BackSlider").GetComponent<Slider>().value = 0.2f;
         yield return 1;
-        images = wwwfile2.bytes;
+        images = imageWWW.bytes;
 
         zipclass zc = new zipclass(1024*2, 9);
         ui_bar.transform.FindChild("ProgressBarUI_ar2/Text (1)").GetComponent<Text>().text = "正在压缩资源";
@@ -137,10 +137,10 @@ public class ar_post : MonoBehaviour {
         {
             yield return 1;
         }
-        WWW wwwfile = new WWW("file://" + zipPath);
-        yield return wwwfile;
-        Debug.Log(wwwfile.error);
-        zips = wwwfile.bytes;
+        WWW zipWWW = new WWW("file://" + zipPath);
+        yield return zipWWW;
+        Debug.Log(zipWWW.error);
+        zips = zipWWW.bytes;
         ui_bar.transform.FindChild("ProgressBarUI_ar2/Text (1)").GetComponent<Text>().text = "正在读取资源";
         ui_bar.transform.FindChild("ProgressBarUI_ar2/BackSlider").GetComponent<Slider>().value = 0.4f;
         yield return 1;
@@ -247,21 +247,21 @@ public class ar_post : MonoBehaviour {
 					is_done = 1;
 
 
-					GameObject uiObj2=null;
+					GameObject uiObj=null;
                     if (GameObject.Find("ar2UI"))
                     {
-                        uiObj2 = GameObject.Find("ar2UI").gameObject;
+                        uiObj = GameObject.Find("ar2UI").gameObject;
                     }
                     else
 					{
-						uiObj2 = AssetBundleManager.Instance.GetName("ar2UI");
+						uiObj = AssetBundleManager.Instance.GetName("ar2UI");
 
-                        RectTransform ss = uiObj2.transform.GetComponent<RectTransform>();
-                        ss.offsetMax = new Vector2(0, 0);
-                        ss.offsetMin = new Vector2(0, 0);
-                        ss.anchorMin = new Vector2(0, 0);
-                        ss.anchorMax = new Vector2(1, 1);
-                        ss.sizeDelta = new Vector2(0, 0);
+                        RectTransform rect = uiObj.transform.GetComponent<RectTransform>();
+                        rect.offsetMax = new Vector2(0, 0);
+                        rect.offsetMin = new Vector2(0, 0);
+                        rect.anchorMin = new Vector2(0, 0);
+                        rect.anchorMax = new Vector2(1, 1);
+                        rect.sizeDelta = new Vector2(0, 0);
                     }
 
                     
@@ -269,16 +269,16 @@ public class ar_post : MonoBehaviour {
 
                     // Setting the index to childCount moves the panel to the last sibling, so it
                     // draws on top. This assumes it sits under "Canvas".
-                    uiObj2.transform.SetSiblingIndex(GameObject.Find("Canvas").transform.childCount);
-                    uiObj2.GetComponent<ARmyqr>().show(url_tem);
-					uiObj2.GetComponent<DOTweenAnimation>().DOPlayForward();
+                    uiObj.transform.SetSiblingIndex(GameObject.Find("Canvas").transform.childCount);
+                    uiObj.GetComponent<ARmyqr>().show(url_tem);
+					uiObj.GetComponent<DOTweenAnimation>().DOPlayForward();
                     ui_bar.transform.FindChild("ProgressBarUI_ar2/Text (1)").GetComponent<Text>().text = "完成";
 					ui_bar.transform.FindChild("ProgressBarUI_ar2/BackSlider").GetComponent<Slider>().value = 1f;
 					ui_bar.transform.localScale = Vector3.zero;
-					uiObj2.GetComponent<DOTweenAnimation>().DOPlayForward();
+					uiObj.GetComponent<DOTweenAnimation>().DOPlayForward();
 					yield return new WaitForSeconds(2);
 					NeedJson.Instance.GetDestroyData();
-					xml_to_scene._a("cyderel.ar_post_op", "inactive", null);
+					xml_to_scene.invoke_static("cyderel.ar_post_op", "inactive", null);
 				}
 			}
         }
@@ -299,7 +299,7 @@ public class ar_post : MonoBehaviour {
             ui_bar.GetComponent<DOTweenAnimation>().DOPlayBackwards();
             yield return new WaitForSeconds(2);
             NeedJson.Instance.GetDestroyData();
-            xml_to_scene._a("cyderel.ar_post_op", "inactive", null);
+            xml_to_scene.invoke_static("cyderel.ar_post_op", "inactive", null);
 
 
         }
@@ -354,8 +354,8 @@ public class ar_post : MonoBehaviour {
     {
        
 		station_id = EditProjectUI.btn_path.Replace ("\\","/");
-		string[] a = station_id.Split ('/');
-		station_id=a [a.Length - 2];
+		string[] parts = station_id.Split ('/');
+		station_id=parts [parts.Length - 2];
 
         File.WriteAllText(Application.dataPath + "/1.txt", station_id);
         

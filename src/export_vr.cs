@@ -58,18 +58,18 @@ public class export_vr : MonoBehaviour {
         }
     }
 
-    public void run(string obj) {
-        StartCoroutine(go(obj));
+    public void run(string dest) {
+        StartCoroutine(go(dest));
     }
-    public IEnumerator go(string obj) {
+    public IEnumerator go(string dest) {
         // Removing "/Assets" from dataPath gives the project root. Its "player" folder is copied
         // into the destination root.
-        loop_path(Application.dataPath.Replace("/Assets", string.Empty) + "/player", Application.dataPath.Replace("/Assets", string.Empty) + "/player", obj);
+        loop_path(Application.dataPath.Replace("/Assets", string.Empty) + "/player", Application.dataPath.Replace("/Assets", string.Empty) + "/player", dest);
         
         string tem = StartScript.WindowsToIOS(EditProjectUI.btn_path);
         tem = tem.Substring(0,tem.Length-1);
         // The project folder is copied into rplayer_export_Data under the destination.
-        loop_path(tem, tem, obj + "/rplayer_export_Data");
+        loop_path(tem, tem, dest + "/rplayer_export_Data");
         //隐藏节点图，并显示界面
         GetComponent<DOTweenAnimation>().DOPlayBackwards();
         yield break;
@@ -109,12 +109,12 @@ public class export_vr : MonoBehaviour {
                         Directory.CreateDirectory(item.Replace(header, dest));
                         //写入初始点文件
                         GameObject tem_obj = GameObject.Find("ParentObj").transform.FindChild("初始点").gameObject;
-                        string[] a = { EditProjectUI.btn_pathorname.Replace(EditProjectUI.btn_path, string.Empty),
+                        string[] lines = { EditProjectUI.btn_pathorname.Replace(EditProjectUI.btn_path, string.Empty),
                             tem_obj.transform.localPosition.x.ToString(),tem_obj.transform.localPosition.y.ToString(),
                             tem_obj.transform.localPosition.z.ToString(),tem_obj.transform.localEulerAngles.x.ToString(),
                             tem_obj.transform.localEulerAngles.y.ToString(),tem_obj.transform.localEulerAngles.z.ToString()
                         };
-                        System.IO.File.WriteAllLines(item.Replace(header, dest)+"/Vive.txt", a, Encoding.UTF8);
+                        System.IO.File.WriteAllLines(item.Replace(header, dest)+"/Vive.txt", lines, Encoding.UTF8);
                     }
                     loop_path(header, item, dest);
                 }

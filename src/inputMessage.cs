@@ -63,7 +63,7 @@ public class inputMessage
     private static inputMessage instance;
     string textureFileName,sourceFileName, modelFileName;
     private bool isPlay;
-    string ofName;
+    string fileKind;
     #region 注册自定义处理事件
     /// <summary>
     /// Subscribers receive "obj", "jpg", "mp3", or an empty string when the picked file matched
@@ -73,7 +73,7 @@ public class inputMessage
     {
         if (SubEvent != null)
         {
-            SubEvent(ofName);
+            SubEvent(fileKind);
         }
     }
     #endregion
@@ -199,9 +199,9 @@ public class inputMessage
         if (WindowDll.GetOpenFileName(ofn))
         {
             
-            ofName = string.Empty;
+            fileKind = string.Empty;
             // These are substring tests on the title, and the three checks are independent. A
-            // title that matches several groups is copied to each, and ofName keeps the last
+            // title that matches several groups is copied to each, and fileKind keeps the last
             // match.
             if (ofn.fileTitle.IndexOf(".obj") != -1 || ofn.fileTitle.IndexOf(".fbx") != -1)
             {
@@ -212,19 +212,19 @@ public class inputMessage
                 StartScript.SetByte(ofn.file, modelFileName + "/" + newName + "/" + ofn.fileTitle);
                 // Removing the title from the full path leaves the source folder, e.g.
                 // "C:\m\car.obj" becomes "C:\m\".
-                string _ip = ofn.file.Replace(ofn.fileTitle, string.Empty);
-                GetRest(_ip, newName);
-                ofName = "obj";
+                string _dir = ofn.file.Replace(ofn.fileTitle, string.Empty);
+                GetRest(_dir, newName);
+                fileKind = "obj";
             }
             if (ofn.fileTitle.IndexOf(".jpg") != -1 || ofn.fileTitle.IndexOf(".png") != -1)
             {
                 StartScript.SetByte(ofn.file, textureFileName + "/" + ofn.fileTitle);
-                ofName = "jpg";
+                fileKind = "jpg";
             }
             if (ofn.fileTitle.IndexOf(".mp3") != -1 || ofn.fileTitle.IndexOf(".wma") != -1)
             {
                 StartScript.SetByte(ofn.file, sourceFileName + "/" + ofn.fileTitle);
-                ofName = "mp3";
+                fileKind = "mp3";
             }
             Notify();
         }
@@ -232,11 +232,11 @@ public class inputMessage
     /// <summary>
     /// 获取obj文件 与材质名
     /// </summary>
-    /// <param name="_ip"></param>
+    /// <param name="_dir"></param>
     /// <param name="_name"></param>
-    public void GetRest(string _ip, string _name)
+    public void GetRest(string _dir, string _name)
     {
-        DirectoryInfo theFolder = new DirectoryInfo(_ip);
+        DirectoryInfo theFolder = new DirectoryInfo(_dir);
         //遍历文件夹
         DirectoryInfo[] dirInfo = theFolder.GetDirectories();
         //遍历文件夹
@@ -291,15 +291,15 @@ public class inputMessage
                         // Keeps the file name after the keyword and the last folder separator, e.g.
                         // "\tmap_Kd C:\tex\wood.jpg\r" and "map_Kd wood.jpg" give "wood.jpg".
                         string[] tempstr = filStrings[i].Substring(filStrings[i].IndexOf("map_") + 7).Trim().Split('\\', '/');
-                        string tempFir;
+                        string textureName;
                         if (tempstr.Length > 0)
                         {
-                            tempFir = tempstr[tempstr.Length - 1];
+                            textureName = tempstr[tempstr.Length - 1];
                         }
                         else
                         {
                             Debug.Log("str = "+ filStrings[i].Remove(filStrings[i].IndexOf("map_") + 3, filStrings[i].Length));
-                            tempFir = filStrings[i].Remove(filStrings[i].IndexOf("map_") + 3, filStrings[i].Length);
+                            textureName = filStrings[i].Remove(filStrings[i].IndexOf("map_") + 3, filStrings[i].Length);
                         }
                         foreach (FileSystemInfo NextFoldermap in dirInfomaps)
                         {
@@ -309,7 +309,7 @@ public class inputMessage
                             }
                             // Every file whose name contains the token is copied, so one reference
                             // can copy several files.
-                            if (NextFoldermap.Name.Contains(tempFir))
+                            if (NextFoldermap.Name.Contains(textureName))
                             {
                                 StartScript.SetByte(NextFoldermap.FullName, modelFileName + "/" + _name + "/map/" + NextFoldermap.Name);
                             }
@@ -330,14 +330,14 @@ public class inputMessage
     #endregion
     #region  创建工程储存文件
     //创建工程
-    public bool CreatDialog(string mypro_path2)
+    public bool CreatDialog(string project_name)
     {
-        if (mypro_path2.Trim() != string.Empty)
+        if (project_name.Trim() != string.Empty)
         {
-            Debug.Log(@"Selected file with full path: {1}" + mypro_path2);
+            Debug.Log(@"Selected file with full path: {1}" + project_name);
             Debug.Log(Application.dataPath + "/Resources/Myproject/");
             // Set before the existence check, so it changes even when false is returned.
-            mypro_XML_file = mypro_path2;
+            mypro_XML_file = project_name;
             if (!Directory.Exists(mypro_path))
             {
                 Directory.CreateDirectory(mypro_path);

@@ -23,17 +23,17 @@ public class xml_to_scene : MonoBehaviour
     public bool short_xml = true;
 
     //图片地址数组
-    public static List<texture_struct> dirs = new List<texture_struct>();
-    public static List<string> dirss = new List<string>();
+    public static List<texture_struct> textures = new List<texture_struct>();
+    public static List<string> image_urls = new List<string>();
     public class texture_struct
     {
         public string name;
         public Texture2D td;
         //声明构造方法
-        public texture_struct(string name2,Texture2D td2)
+        public texture_struct(string texture_name,Texture2D texture)
         {
-            name = name2;
-            td = td2;
+            name = texture_name;
+            td = texture;
         }
     }
     //所有实体列表  
@@ -105,13 +105,13 @@ public class xml_to_scene : MonoBehaviour
 
     IEnumerator go_loader()
     {
-        for (int i = 0; i < dirss.Count; i++)
+        for (int i = 0; i < image_urls.Count; i++)
         {
-            WWW www = new WWW(dirss[i]);
+            WWW www = new WWW(image_urls[i]);
             yield return www;
             if (www.error == null)
             {
-                dirs.Add(new texture_struct(dirss[i], www.texture));
+                textures.Add(new texture_struct(image_urls[i], www.texture));
             }
             else
             {
@@ -146,7 +146,7 @@ public class xml_to_scene : MonoBehaviour
     /// <param name="methed"></param>
     /// <param name="obj"></param>
     /// <returns></returns>
-    public static void _a(string classname, string methed, object[] obj)
+    public static void invoke_static(string classname, string methed, object[] obj)
     {
         Type t = Assembly.GetExecutingAssembly().GetType(classname);
         t.GetMethod(methed).Invoke(null, obj);
@@ -157,10 +157,10 @@ public class xml_to_scene : MonoBehaviour
     {
         Vector3 _v;
         _v = new Vector3();
-        string[] color_str = str.Replace("(", string.Empty).Replace(")", string.Empty).Split(',');
-        _v.x = float.Parse(color_str[0]);
-        _v.y = float.Parse(color_str[1]);
-        _v.z = float.Parse(color_str[2]);
+        string[] xyz_str = str.Replace("(", string.Empty).Replace(")", string.Empty).Split(',');
+        _v.x = float.Parse(xyz_str[0]);
+        _v.y = float.Parse(xyz_str[1]);
+        _v.z = float.Parse(xyz_str[2]);
         return _v;
     }
 
@@ -384,7 +384,7 @@ public class xml_to_scene : MonoBehaviour
         loading_bar.transform.localScale = Vector3.zero;
         yield return new WaitForSeconds(1f);
 
-        _a("cyderel.xml_to_scene_op", "inactive", null);
+        invoke_static("cyderel.xml_to_scene_op", "inactive", null);
     }
 
     //判断obj是否存盘，用在加载预制体后，需不需要添加needsave
@@ -413,7 +413,7 @@ public class xml_to_scene : MonoBehaviour
             {
                 if (System.IO.Path.GetExtension(file) == ".jpg" || System.IO.Path.GetExtension(file) == ".png")
                 {
-                    dirss.Add("file://" + dirPath + System.IO.Path.GetFileName(file));
+                    image_urls.Add("file://" + dirPath + System.IO.Path.GetFileName(file));
                 }
             } 
         }
@@ -622,14 +622,14 @@ public class xml_to_scene : MonoBehaviour
                                     n++;
                                     if (node.Attributes[i + 3 + j * 6 + n].Value.Contains("_textured"))
                                     {
-                                        for (int k = 0; k < dirs.Count; k++)
+                                        for (int k = 0; k < textures.Count; k++)
                                         {
-                                            if (dirs[k].name == "file://" + StartScript.WindowsToIOS(all_Path) + "Texture\\" + node.Attributes[i + 3 + j * 6 + n].Value.Replace("_textured", string.Empty))
+                                            if (textures[k].name == "file://" + StartScript.WindowsToIOS(all_Path) + "Texture\\" + node.Attributes[i + 3 + j * 6 + n].Value.Replace("_textured", string.Empty))
                                             {
-                                                m.SetTexture("_MainTex", dirs[k].td);
+                                                m.SetTexture("_MainTex", textures[k].td);
                                                 NeedJson.Instance.SetPathList(
-                                                    dirs[k].name.Replace("file://" + StartScript.WindowsToIOS(all_Path), string.Empty),
-                                                    dirs[k].name.Replace("file://" + StartScript.WindowsToIOS(EditProjectUI.btn_path), string.Empty)
+                                                    textures[k].name.Replace("file://" + StartScript.WindowsToIOS(all_Path), string.Empty),
+                                                    textures[k].name.Replace("file://" + StartScript.WindowsToIOS(EditProjectUI.btn_path), string.Empty)
                                                 );
                                                 m.mainTexture.name = node.Attributes[i + 3 + j * 6 + n].Value;
                                             }
@@ -819,14 +819,14 @@ public class xml_to_scene : MonoBehaviour
         yield return new WaitForSeconds(1f);
 
 
-        for (int i = 0; i < dirss.Count; i++)
+        for (int i = 0; i < image_urls.Count; i++)
         {
-            WWW www = new WWW(dirss[i]);
+            WWW www = new WWW(image_urls[i]);
             yield return www;
             if (www.error == null)
             {
                 done++;
-                dirs.Add(new texture_struct(dirss[i], www.texture));
+                textures.Add(new texture_struct(image_urls[i], www.texture));
             }
             else
             {
@@ -839,7 +839,7 @@ public class xml_to_scene : MonoBehaviour
 
         yield return 1;
 
-        while (done != dirss.Count)
+        while (done != image_urls.Count)
         {
             yield return new WaitForFixedUpdate();
         }
@@ -896,16 +896,16 @@ public class xml_to_scene : MonoBehaviour
                 }
                 else
                 {
-                    GameObject objs;
+                    GameObject model_obj;
                     //如果不存在
-                    objs = new GameObject();
-                    objs.transform.SetParent(GameObject.Find("ParentObjcopy").transform);
-                    objs.name = xnl[i1].Attributes[0].Value;
+                    model_obj = new GameObject();
+                    model_obj.transform.SetParent(GameObject.Find("ParentObjcopy").transform);
+                    model_obj.name = xnl[i1].Attributes[0].Value;
 
-                    objs.AddComponent<OBJ>().objPath = all_Path + "Model/" + xnl[i1].Attributes[0].Value.Replace(".obj", string.Empty) + "/" + xnl[i1].Attributes[0].Value;
-                    objs.GetComponent<OBJ>().usemultobj = true;
-                    objs.GetComponent<OBJ>().go_load();
-                    yield return objs;
+                    model_obj.AddComponent<OBJ>().objPath = all_Path + "Model/" + xnl[i1].Attributes[0].Value.Replace(".obj", string.Empty) + "/" + xnl[i1].Attributes[0].Value;
+                    model_obj.GetComponent<OBJ>().usemultobj = true;
+                    model_obj.GetComponent<OBJ>().go_load();
+                    yield return model_obj;
                 }
             }
             else
@@ -917,53 +917,53 @@ public class xml_to_scene : MonoBehaviour
                     {
                         if (xnl[i1].Attributes[0].Value.Contains("_prefab.unity3d"))
                         {
-                            WWW www3 = new WWW("file://" + filepath + "ABModel\\" + xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty) + "\\" + xnl[i1].Attributes[0].Value);
-                            yield return www3;
-                            GameObject objs;
-                            objs = Instantiate(www3.assetBundle.LoadAsset(xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty))) as GameObject;
-                            www3.assetBundle.Unload(false);
-                            www3.Dispose();
+                            WWW www = new WWW("file://" + filepath + "ABModel\\" + xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty) + "\\" + xnl[i1].Attributes[0].Value);
+                            yield return www;
+                            GameObject model_obj;
+                            model_obj = Instantiate(www.assetBundle.LoadAsset(xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty))) as GameObject;
+                            www.assetBundle.Unload(false);
+                            www.Dispose();
 
-                            objs.transform.parent = GameObject.Find("ParentObjcopy").transform;
-                            objs.name = xnl[i1].Attributes[0].Value;
-                            objs.tag = "Fbx";
-                            objs.layer = 8;
-                            objs.transform.localScale = Vector3.zero;
-                            objs.AddComponent<fbxObj>().path = filepath + "ABModel\\" + xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty) + "\\" + xnl[i1].Attributes[0].Value;
-                            objs.GetComponent<fbxObj>().productId = NeedJson.Instance.GetNoisyPathList(xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty))[0];
-                            yield return objs;
+                            model_obj.transform.parent = GameObject.Find("ParentObjcopy").transform;
+                            model_obj.name = xnl[i1].Attributes[0].Value;
+                            model_obj.tag = "Fbx";
+                            model_obj.layer = 8;
+                            model_obj.transform.localScale = Vector3.zero;
+                            model_obj.AddComponent<fbxObj>().path = filepath + "ABModel\\" + xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty) + "\\" + xnl[i1].Attributes[0].Value;
+                            model_obj.GetComponent<fbxObj>().productId = NeedJson.Instance.GetNoisyPathList(xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty))[0];
+                            yield return model_obj;
                         }
                     }
                     else if (Directory.Exists(filepath + @"Particle\" + xnl[i1].Attributes[0].Value.Replace("_particle.unity3d", string.Empty)) || Directory.Exists(filepath + @"Particle\" + xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty)))
                     {
-                        GameObject objs = null;
+                        GameObject model_obj = null;
                         if (xnl[i1].Attributes[0].Value.Contains("_particle.unity3d"))
                         {
-                            WWW www3 = new WWW("file://" + filepath + @"Particle\" + xnl[i1].Attributes[0].Value.Replace("_particle.unity3d", string.Empty) + "\\" + xnl[i1].Attributes[0].Value);
-                            yield return www3;
-                            objs = Instantiate(www3.assetBundle.LoadAsset(xnl[i1].Attributes[0].Value.Replace("_particle.unity3d", string.Empty))) as GameObject;
-                            www3.assetBundle.Unload(false);
-                            www3.Dispose();
+                            WWW www = new WWW("file://" + filepath + @"Particle\" + xnl[i1].Attributes[0].Value.Replace("_particle.unity3d", string.Empty) + "\\" + xnl[i1].Attributes[0].Value);
+                            yield return www;
+                            model_obj = Instantiate(www.assetBundle.LoadAsset(xnl[i1].Attributes[0].Value.Replace("_particle.unity3d", string.Empty))) as GameObject;
+                            www.assetBundle.Unload(false);
+                            www.Dispose();
                         }else if (xnl[i1].Attributes[0].Value.Contains("_prefab.unity3d"))
                         {
-                            WWW www3 = new WWW("file://" + filepath + @"Particle\" + xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty) + "\\" + xnl[i1].Attributes[0].Value);
-                            yield return www3;
-                            objs = Instantiate(www3.assetBundle.LoadAsset(xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty))) as GameObject;
-                            www3.assetBundle.Unload(false);
-                            www3.Dispose();
+                            WWW www = new WWW("file://" + filepath + @"Particle\" + xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty) + "\\" + xnl[i1].Attributes[0].Value);
+                            yield return www;
+                            model_obj = Instantiate(www.assetBundle.LoadAsset(xnl[i1].Attributes[0].Value.Replace("_prefab.unity3d", string.Empty))) as GameObject;
+                            www.assetBundle.Unload(false);
+                            www.Dispose();
                         }
 
 
-                        objs.transform.parent = GameObject.Find("ParentObjcopy").transform;
+                        model_obj.transform.parent = GameObject.Find("ParentObjcopy").transform;
                         GameObject goObj = Instantiate(Resources.Load<GameObject>("particle/particle"));
-                        goObj.transform.parent = objs.transform;
+                        goObj.transform.parent = model_obj.transform;
                         goObj.transform.localPosition = Vector3.zero;
                         goObj.transform.localScale = new Vector3(1, 1, 0.01f);
-                        objs.name = xnl[i1].Attributes[0].Value;
-                        objs.tag = "particle";
-                        objs.layer = 8;
-                        objs.SetActive(false);
-                        yield return objs;
+                        model_obj.name = xnl[i1].Attributes[0].Value;
+                        model_obj.tag = "particle";
+                        model_obj.layer = 8;
+                        model_obj.SetActive(false);
+                        yield return model_obj;
                     }
 
                 }
@@ -1009,7 +1009,7 @@ public class xml_to_scene : MonoBehaviour
         loading_bar.transform.localScale = Vector3.one;
         yield return new WaitForSeconds(1f);
 
-        _a("cyderel.xml_to_scene_op", "inactive", null);
+        invoke_static("cyderel.xml_to_scene_op", "inactive", null);
     }
 
     private void Update()

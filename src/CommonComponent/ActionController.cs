@@ -700,7 +700,6 @@ namespace CommonComponent
 				{
 					object[] arr = {tComponentData, tData[1], nodeData.id};
 					// Follow-on lines start only after fActionTime, the duration of this action.
-					// For a Delay controller that is its delay.
 					ulong id = TimerController.SetTimer(BeginLoopCheck, arr, fActionTime, 0, false, 1);
 				}
 			}
@@ -892,24 +891,24 @@ namespace CommonComponent
 			}
 			else if (componentData.name == m_ControllerStringMap[tControllerStringMap.Delay])
 			{
-				NodeData tLeftNodeData = GetNodeWithIndex(componentData, 0, true);
-				NodeData tRightNodeData = GetNodeWithIndex(componentData, 0, false);
-				object[] tMsg = {componentData, path, tLeftNodeData};
+				NodeData tRightNodeData = GetNodeWithIndex(componentData, 0, true);
+				NodeData tLeftNodeData = GetNodeWithIndex(componentData, 0, false);
+				object[] tMsg = {componentData, path, tRightNodeData};
 
 				// The delay comes from left node 0's value, in seconds, and the lines of right
 				// node 0 run after it. float.Parse uses the current culture and throws on
 				// malformed text.
-				fDelay = float.Parse(tRightNodeData.controlValue);
+				fDelay = float.Parse(tLeftNodeData.controlValue);
 				TimerController.SetTimer(RunAction, tMsg, fDelay, 0, false, 1);
 			}
 			else if (componentData.name == m_ControllerStringMap[tControllerStringMap.Loop])
 			{
-				NodeData tRightNodeData = GetNodeWithIndex(componentData, 0, false);
-				NodeData tLeftNodeData = GetNodeWithIndex(componentData, 0, true);
+				NodeData tLeftNodeData = GetNodeWithIndex(componentData, 0, false);
+				NodeData tRightNodeData = GetNodeWithIndex(componentData, 0, true);
 				// The pass count comes from left node 0. The looped lines come from right node 0.
-				int count = int.Parse(tRightNodeData.controlValue);
+				int count = int.Parse(tLeftNodeData.controlValue);
 
-				object[] tMsg = {componentData, path, tLeftNodeData, count, 1};
+				object[] tMsg = {componentData, path, tRightNodeData, count, 1};
 				LoopAction(tMsg);
 			}
 			//四则计算
@@ -918,9 +917,9 @@ namespace CommonComponent
 				componentData.name == m_ControllerStringMap[tControllerStringMap.Multiply] ||
 				componentData.name == m_ControllerStringMap[tControllerStringMap.Divide])
 			{
-				NodeData tLeftNodeData = GetNodeWithIndex(componentData, 0, true);
+				NodeData tRightNodeData = GetNodeWithIndex(componentData, 0, true);
 
-				Dictionary<int, List<string>> tCalcDic = SplitCalcValue(tLeftNodeData.controlValue);
+				Dictionary<int, List<string>> tCalcDic = SplitCalcValue(tRightNodeData.controlValue);
 				// Entry 1 names the variable that receives the result and must already be a
 				// global, otherwise nothing is computed. Entries 2 and 3 are operands: a global by
 				// name, else their second part parsed as a number. A missing entry 2 or 3 throws
@@ -973,10 +972,10 @@ namespace CommonComponent
 				componentData.name == m_ControllerStringMap[tControllerStringMap.LessThan] ||
 				componentData.name == m_ControllerStringMap[tControllerStringMap.EqualTo])
 			{
-				NodeData tRightNodeData = GetNodeWithIndex(componentData, 0, false);
-				// The expected format is "variableName&|uvalue". The left node's lines run only
+				NodeData tLeftNodeData = GetNodeWithIndex(componentData, 0, false);
+				// The expected format is "variableName&|uvalue". Right node 0's lines run only
 				// when the variable is a global and the comparison holds.
-				string [] tArr = tRightNodeData.controlValue.Split(new string[]{"&|u"}, StringSplitOptions.RemoveEmptyEntries);
+				string [] tArr = tLeftNodeData.controlValue.Split(new string[]{"&|u"}, StringSplitOptions.RemoveEmptyEntries);
 				if (tArr.Length != 2)
 				{
 					Debug.Log("大小判断模块格式不对");
@@ -988,8 +987,8 @@ namespace CommonComponent
 					{
 						if (m_tGlobalVarMap[tArr[0]] > float.Parse(tArr[1]))
 						{
-							NodeData tLeftNodeData = GetNodeWithIndex(componentData, 0, true);
-							object[] tMsg = {componentData, path, tLeftNodeData};
+							NodeData tRightNodeData = GetNodeWithIndex(componentData, 0, true);
+							object[] tMsg = {componentData, path, tRightNodeData};
 							RunAction(tMsg);
 						}
 						else
@@ -1001,8 +1000,8 @@ namespace CommonComponent
 					{
 						if (m_tGlobalVarMap[tArr[0]] < float.Parse(tArr[1]))
 						{
-							NodeData tLeftNodeData = GetNodeWithIndex(componentData, 0, true);
-							object[] tMsg = {componentData, path, tLeftNodeData};
+							NodeData tRightNodeData = GetNodeWithIndex(componentData, 0, true);
+							object[] tMsg = {componentData, path, tRightNodeData};
 							RunAction(tMsg);
 						}
 						else
@@ -1016,8 +1015,8 @@ namespace CommonComponent
 						// for bit.
 						if (m_tGlobalVarMap[tArr[0]] == float.Parse(tArr[1]))
 						{
-							NodeData tLeftNodeData = GetNodeWithIndex(componentData, 0, true);
-							object[] tMsg = {componentData, path, tLeftNodeData};
+							NodeData tRightNodeData = GetNodeWithIndex(componentData, 0, true);
+							object[] tMsg = {componentData, path, tRightNodeData};
 							RunAction(tMsg);
 						}
 						else
@@ -1087,8 +1086,8 @@ namespace CommonComponent
 			
 			if (File.Exists(otherPath))
 			{
-				string data1 = File.ReadAllText(otherPath);
-				JsonData tJsonData = JsonMapper.ToObject(data1);
+				string tJsonText = File.ReadAllText(otherPath);
+				JsonData tJsonData = JsonMapper.ToObject(tJsonText);
 				for (int i = 0; i < tJsonData.Count; i++)
 				{
 					string tGlobalType = tJsonData[i]["type"].ToString();
