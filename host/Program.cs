@@ -15,7 +15,7 @@ namespace Host
                 Console.Error.WriteLine("usage: Host.exe <dataPath> [Login|Player]");
                 return 2;
             }
-            Start(args[0], args.Length > 1 ? args[1] : "Login");
+            Start(args[0]);
             Application.logMessageReceived += Print;
             Engine.LoadScene(args.Length > 1 ? args[1] : "Login");
             Engine.Run(0.1f);
@@ -33,7 +33,7 @@ namespace Host
         }
 
         /// <summary>Sets the paths and registers the scenes and assets; the tests start here too.</summary>
-        public static void Start(string dataPath, string firstScene)
+        public static void Start(string dataPath)
         {
             Engine.Reset();
             Application.SetDataPath(dataPath);

@@ -90,8 +90,8 @@ namespace Tests
         {
             using (var ws = OpenProject(out var start))
             {
-                var run = Workspace.Find("Canvas/exportUI").GetComponent<export_vr2>();
-                run.run(null);
+                var panorama = Workspace.Find("Canvas/exportUI").GetComponent<export_vr2>();
+                panorama.run(null);
                 Assert.False(lightCamera.fc.activeSelf);
                 Assert.False(lightCamera.FPSc.activeSelf);
                 Assert.False(Workspace.Find("ParentObj/SceneCamera").GetComponent<Camera>().enabled);
@@ -106,7 +106,7 @@ namespace Tests
 
                 start.transform.localPosition = new Vector3(4, 0, 4);
                 camera.GetComponent<Camera>().enabled = false;
-                run.run(null);
+                panorama.run(null);
                 Assert.Same(camera, GameObject.Find("VRcamera"));
                 Assert.True(camera.GetComponent<Camera>().enabled);
                 Assert.Equal("ParentObj", camera.transform.parent.name);

@@ -114,7 +114,7 @@ namespace Tests
                     Assert.Equal("演示用户", Text(NameText));
                     Assert.NotEqual("demo123", PlayerPrefs.GetString("password"));
 
-                    Program.Start(ws.Assets, "Login");
+                    Program.Start(ws.Assets);
                     Engine.LoadScene("Login");
                     Engine.Frame();
                     Assert.Equal(remember, Workspace.Find(Account + "RemembToggle").GetComponent<Toggle>().isOn);

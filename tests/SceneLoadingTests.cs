@@ -126,7 +126,7 @@ namespace Tests
             File.WriteAllText(data + "/Vive.txt", vive);
             Hitinfo.is_Init = false;
             EditProjectUI.is_ar = ar;
-            Host.Program.Start(data, "Player");
+            Host.Program.Start(data);
             Engine.LoadScene("Player");
             Load();
         }

@@ -18,7 +18,7 @@ namespace Tests
         {
             Copy(Repo + "/src/Assets", Assets);
             Copy(Repo + "/src/player", Root + "/player");
-            Host.Program.Start(Assets, firstScene);
+            Host.Program.Start(Assets);
             if (firstScene != null)
             {
                 Engine.LoadScene(firstScene);

@@ -58,16 +58,16 @@ namespace UnityEngine
             map[src] = go;
             foreach (var c in src.components)
             {
-                var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                go.Attach(n);
-                map[c] = n;
+                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                go.Attach(copy);
+                map[c] = copy;
             }
             if (!src.activeSelf) go.SetActive(false);
             foreach (Transform child in src.transform.children)
             {
-                var cc = CopyTree(child.gameObject, map, made);
-                cc.transform.parentTransform = go.transform;
-                go.transform.children.Add(cc.transform);
+                var childCopy = CopyTree(child.gameObject, map, made);
+                childCopy.transform.parentTransform = go.transform;
+                go.transform.children.Add(childCopy.transform);
             }
             return go;
         }

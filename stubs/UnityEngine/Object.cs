@@ -110,11 +110,11 @@ namespace UnityEngine
             Collect(transform, list, includeInactive);
             return list.ToArray();
         }
-        static void Collect<T>(Transform t, List<T> list, bool inactive)
+        static void Collect<T>(Transform t, List<T> list, bool includeInactive)
         {
-            if (!inactive && !t.gameObject.activeInHierarchy) return;
+            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
             list.AddRange(t.gameObject.GetComponents<T>());
-            foreach (Transform c in t) Collect(c, list, inactive);
+            foreach (Transform c in t) Collect(c, list, includeInactive);
         }
 
         /// <summary>An active object by name, or by a path "a/b/c" whose first part is any active object.</summary>
