@@ -8,10 +8,6 @@ using UnityEngine.UI;
 public class ColorWindow : MonoBehaviour
 {
     public static ColorWindow Instance;
-    #region xml节点，属性储存
-    static Dictionary<string, int> me;
-    static Dictionary<string, int> mf;
-    #endregion
     public Text text;
     public InputField input_R;
     public InputField input_G;

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 /// </summary>
 public class EditObj : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
-    static Dictionary<string, int> mg;
     public DataModel dataModel = new DataModel(); //数据类
     public bool isLock = false; //是否锁定
     public bool isDown = false; //是否按下

@@ -48,8 +48,6 @@ public class xml_to_scene : MonoBehaviour
     public GameObject loading_bar;
     public GameObject parentObj;
 
-    private static Dictionary<string, int> wz;
-
     void Awake()
     {
         parentObj = GameObject.Find("ParentObj").gameObject;

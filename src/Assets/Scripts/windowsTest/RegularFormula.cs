@@ -1,8 +1,5 @@
 namespace Assets.Scripts.windowsTest
 {
-    /// <summary>
-    /// Declares no members, so it holds no state or behaviour.
-    /// </summary>
     class RegularFormula
     {
 
